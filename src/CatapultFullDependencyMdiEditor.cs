@@ -1358,7 +1358,7 @@ namespace CatapultMdiFullDependencyKit {
             }
         }
 
-        protected void UpdateAlinkCacheIfOpen(IUrl file)
+        protected override void UpdateAlinkCacheIfOpen(IUrl file)
         {
             if (this.Project == null)
                 return;
@@ -1371,7 +1371,7 @@ namespace CatapultMdiFullDependencyKit {
                 UpdatedGlobalConceptSetFile(this.Project.GlobalConceptSetFile, file);
         }
 
-        protected void UpdateAlinkCacheIfOpen()
+        protected override void UpdateAlinkCacheIfOpen()
         {
             if (this.Project == null)
                 return;

@@ -1,0 +1,28 @@
+// Stands in for TELTATRO.CatapultMsWordImportUserInterfaceKit: the Word import window (WPF) and its view model.
+using System;
+using TELTATRO.CatapultGettingStartedKit;
+using TELTATRO.CatapultProjectKit;
+using TELTATRO.CoreKit;
+using TELTATRO.WpfKit.Extensions;
+
+namespace TELTATRO.CatapultMsWordImportUserInterfaceKit
+{
+    public class WordImportWizardViewModel : ImportWizardViewModel
+    {
+        public WordImportWizardViewModel(CatapultImportWordFile file, PropertyBag properties, bool b1, bool fromNew, bool b2) : base(file.Files, file.ImportFolder)
+        {
+        }
+    }
+
+    public class WordImportWizardWindow : System.Windows.Window, IDisposable
+    {
+        public WordImportWizardWindow(WordImportWizardViewModel model)
+        {
+            this.BuildImport("Import Word Documents", model);
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+}

@@ -1,0 +1,109 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using CatapultMdiFullDependencyKit;
+using TELTATRO.AppKit;
+using TELTATRO.CatapultProjectKit;
+using TELTATRO.CoreKit;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    // Starts the main window as Program does, on a thread of its own, and answers its dialogs.
+    public static class Ui
+    {
+        public static void Run(Action<CatapultFullDependencyMdiEditor> test)
+        {
+            Exception error = null;
+            var thread = new Thread(() =>
+            {
+                var editor = new CatapultFullDependencyMdiEditor();
+                try
+                {
+                    editor.Init();
+                    editor.Show();
+                    System.Windows.Forms.Application.DoEvents();
+                    test(editor);
+                }
+                catch (Exception ex)
+                {
+                    error = ex;
+                }
+                finally
+                {
+                    editor.Dispose();
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
+            thread.Start();
+            // A dialog that nothing answers would wait for ever.
+            if (!thread.Join(60000))
+                throw new TimeoutException("The test did not end within a minute.");
+            if (error != null)
+                throw new Exception(error.Message, error);
+        }
+
+        // Runs a menu command the way a click does.
+        public static void Command(CatapultFullDependencyMdiEditor editor, Command command, object argument = null)
+        {
+            editor.OnCommand(new CommandContext(command, argument, false));
+        }
+
+        public static CommandContext Update(CatapultFullDependencyMdiEditor editor, Command command, object argument = null)
+        {
+            var cc = new CommandContext(command, argument, true) { LoadNewItems = true };
+            editor.OnCommand(cc);
+            return cc;
+        }
+
+        // The next modal form of type T is answered: fill sets its fields, then its button named button is clicked.
+        public static void Answer<T>(Action<T> fill = null, string button = "OK") where T : Form
+        {
+            EventHandler handler = null;
+            handler = (s, e) =>
+            {
+                T form = System.Windows.Forms.Application.OpenForms.OfType<T>().LastOrDefault(f => f.Visible && f.Modal);
+                if (form == null)
+                    return;
+                System.Windows.Forms.Application.Idle -= handler;
+                fill?.Invoke(form);
+                ((Button)form.Controls.Find(button, true)[0]).PerformClick();
+            };
+            System.Windows.Forms.Application.Idle += handler;
+        }
+
+        // The next message box: its text goes to messages, then it is answered with button.
+        public static void AnswerMessage(System.Collections.Generic.List<string> messages, string button = "OK")
+        {
+            Answer<Form>(f => messages.Add(f.Controls["Message"].Text), button);
+        }
+
+        public static void Field(Form form, string name, string text)
+        {
+            form.Controls.Find(name, true)[0].Text = text;
+        }
+    }
+
+    public static class Sample
+    {
+        public static string TempFolder()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "catapult-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(path);
+            return path;
+        }
+
+        // A small project made by the program's own code, with one topic.
+        public static IUrl Project(string name = "Sample")
+        {
+            IUrl projectFile = CatapultProject.Create(new Url(TempFolder() + "/"), name, null);
+            File.WriteAllText(projectFile.ToFolder().AddFile("Content/Topic.htm").ToFileSystemPath(),
+                "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<html><head><title>Topic</title></head><body><h1>Topic</h1></body></html>");
+            return projectFile;
+        }
+    }
+}
