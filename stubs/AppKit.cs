@@ -373,17 +373,25 @@ namespace TELTATRO.AppKit
             BeginInvoke((Action)(() => mProgress.Value = Math.Min(mProgress.Value + step, mProgress.Maximum)));
         }
 
+        // A plain thread: under Mono a BackgroundWorker reports its end to the first UI thread of the process.
         protected override void OnShown(EventArgs e)
         {
             base.OnShown(e);
-            var worker = new BackgroundWorker();
-            worker.DoWork += (s, a) => BackgroundJob?.Invoke(this, EventArgs.Empty);
-            worker.RunWorkerCompleted += (s, a) =>
+            new System.Threading.Thread(() =>
             {
-                DialogResult = mUserAborted ? DialogResult.Cancel : DialogResult.OK;
-                Close();
-            };
-            worker.RunWorkerAsync();
+                try
+                {
+                    BackgroundJob?.Invoke(this, EventArgs.Empty);
+                }
+                finally
+                {
+                    BeginInvoke((Action)(() =>
+                    {
+                        DialogResult = mUserAborted ? DialogResult.Cancel : DialogResult.OK;
+                        Close();
+                    }));
+                }
+            }) { IsBackground = true }.Start();
         }
     }
 
