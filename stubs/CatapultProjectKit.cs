@@ -60,23 +60,20 @@ namespace TELTATRO.CatapultProjectKit
             { CatapultFileType.Skin, new[] { "catskin", "Project/Skins/" } }
         };
 
-        private XmlElement mRoot;
+        private readonly XmlElement mRoot;
         private CatapultGlobalConceptSetFile mGlobalConceptSetFile;
         private ProjectContentAnalyzer mContentAnalyzer;
 
         public CatapultProject(IUrl projectFile)
         {
-            ProjectFile = projectFile;
             BaseUrl = projectFile.ToFolder();
             var doc = new XmlDocument();
             doc.Load(projectFile.ToFileSystemPath());
             mRoot = doc.DocumentElement;
             foreach (XmlAttribute attribute in mRoot.Attributes)
                 Properties[new PropertyPath("prop", attribute.Name)] = attribute.Value;
-            RootRfs = new ProjectRfs(BaseUrl);
         }
 
-        public IUrl ProjectFile { get; private set; }
         public IUrl BaseUrl { get; private set; }
         public IUrl ContentFolder { get { return BaseUrl.AddFolder("Content"); } }
         public IUrl OutputFolder { get { return BaseUrl.AddFolder("Output"); } }
@@ -84,7 +81,7 @@ namespace TELTATRO.CatapultProjectKit
         public IUrl MicroContentFolder { get { return BaseUrl.AddFolder("Project/MicroContent"); } }
         public IUrl ImportFileFolder { get { return BaseUrl.AddFolder("Project/Imports"); } }
         public PropertyBag Properties { get; } = new PropertyBag();
-        public ProjectRfs RootRfs { get; private set; }
+        public ProjectRfs RootRfs { get; } = new ProjectRfs();
 
         public ISourceControlProvider SourceControlProvider
         {
@@ -205,13 +202,6 @@ namespace TELTATRO.CatapultProjectKit
 
     public class ProjectRfs
     {
-        public ProjectRfs(IUrl baseUrl)
-        {
-            BaseUrl = baseUrl;
-        }
-
-        public IUrl BaseUrl { get; private set; }
-
         public UrlList CollectFilesDeep(IUrl folder, string pattern, UrlList excludeFolders)
         {
             var res = FileSystem.Shared.CollectFiles(folder, pattern, FileTreeOperation.Deep);
@@ -483,11 +473,9 @@ namespace TELTATRO.CatapultProjectKit
 
         public CatapultTargetFile(CatapultProject project, IUrl url)
         {
-            Project = project;
             Url = url;
         }
 
-        public CatapultProject Project { get; private set; }
         public IUrl Url { get; private set; }
 
         // Stamps the target with the time it was last made ready for publishing.
@@ -510,10 +498,8 @@ namespace TELTATRO.CatapultProjectKit
     {
         public CatapultImportFile(CatapultProject project)
         {
-            Project = project;
         }
 
-        public CatapultProject Project { get; private set; }
         public UrlList Files { get; } = new UrlList();
         public OperationManager OperationManager { get; set; }
         public string ImportFolder { get; set; }
@@ -796,7 +782,7 @@ namespace TELTATRO.CatapultProjectKit
             return Model.FirstOrDefault(m => m.Phrases.Any(p => p.Text == phrase));
         }
 
-        public static XmlElement LoadFragment(string xml)
+        private static XmlElement LoadFragment(string xml)
         {
             var doc = new XmlDocument();
             doc.LoadXml(xml);

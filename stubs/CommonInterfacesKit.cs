@@ -1,15 +1,11 @@
 // Stands in for TELTATRO.CommonInterfacesKit: the services that editors ask of the main window, and the Office checks.
-using System.Collections.Generic;
 using System.Windows.Forms;
-using System.Xml;
 using TELTATRO.CoreKit;
 
 namespace TELTATRO.CommonInterfacesKit
 {
     public interface IAlinkProvider
     {
-        void CollectAlinkConcepts(AutoCompleteStringCollection coll);
-        void CollectUsedAlinkConcepts(AutoCompleteStringCollection coll);
         void UpdateAlinkCache(object file);
     }
 
@@ -19,55 +15,30 @@ namespace TELTATRO.CommonInterfacesKit
 
     public interface IHyperlinkProvider
     {
-        IUrl GetLinkableBase();
-        string PickBookmark(IUrl file, string current, object refw);
-        IUrl PickHyperlink(IUrl current, object refw);
-        IContentSelectorControl GetContentSelectorControl(object dlg, string defaultFilter, bool showAllFiles, string allFilesFilter);
-        IUrl PickNewTopic(IUrl current, object refw);
-        IUrl PickChmFileLink(IUrl current, string enteredTopic, object refw, bool checkTopicLink, ref IUrl target, ref string fragment);
     }
 
     public interface IImageCaptureProvider
     {
-        IUrl CaptureImage(IUrl baseFolder, IUrl startFolder, PropertyBag props, object refw);
-        void EditCapturedImage(IUrl url);
     }
 
     public interface IImageProvider
     {
-        IUrl GetImageFromClipboard(object refw);
-        void CollectImages(UrlList urls);
-        IUrl PickImage(object editor, IUrl current, PropertyBag props, UrlList docUrls, object refw, bool skipDialog);
-        IUrl PickImage(object editor, IUrl current, PropertyBag props, UrlList docUrls, object refw, bool skipDialog, bool onlyUseWebSafeImages, ICopyController copyController);
-        void ApplyAltAndScreenTipToProject(IUrl sourceMedia, string altText, string screenTip);
     }
 
     public interface IMultimediaProvider
     {
-        IUrl PickMultimedia(object dialog, Control refw, IUrl current);
     }
 
     public interface IMasterPageProvider
     {
-        void CollectMasterPages(UrlList coll);
     }
 
     public interface IMetaTagProvider
     {
-        object GetMetaPropertiesDialog(IUrl url);
-        object GetMetaPropertiesDialog(IEnumerable<IUrl> urls);
-        object GetMetaTagEditorDialog(object editor, XmlDocument xmlDocument, IUrl url);
     }
 
     public interface IMicroContentProvider
     {
-        void CollectMicroContent(UrlList list);
-        bool CreateMicroContent(IUrl url, string phrase, IUrl linkTo);
-        bool LinkMicroContent(IUrl url, string phrase, IUrl linkTo);
-        bool UnlinkMicroContent(IUrl unlinkFrom, XmlNode microContent);
-        bool EditMicroContent(IUrl linkTo);
-        bool GetPhrasesAndUnlinkedResponses(IUrl url, List<string> phrases, Dictionary<string, XmlDocument> responses, Dictionary<string, string> titles, Dictionary<string, XmlDocument> properties);
-        void UpdatePhrasesAndUnlinkedResponses(IUrl url, Dictionary<string, string> changedPhrases, Dictionary<string, XmlDocument> changedResponses, Dictionary<string, XmlDocument> changedProperties);
         IUrl RunAddMicroContentDialog(bool openFile);
     }
 
@@ -77,17 +48,14 @@ namespace TELTATRO.CommonInterfacesKit
 
     public interface IPageFlowRendererLoader
     {
-        void LoadFlow(IPageFlow flowObject, object sharedResourcesManager = null);
     }
 
     public interface IPageLayoutEditingProvider
     {
-        bool EditFrameContents(Control refw, IUrl doc);
     }
 
     public interface IPrinterPagePropertiesEditor
     {
-        DialogResult Run(Control refw, PropertyBag bag, PropertyBag newbag);
     }
 
     public interface IProxyProvider

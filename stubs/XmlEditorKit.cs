@@ -151,6 +151,7 @@ namespace TELTATRO.XmlEditorKit
         {
             mDocument.Save(FileUrl.ToFileSystemPath());
             Modified = 0;
+            (MdiParent as TELTATRO.CatapultMdiEditorKit.CatapultMdiEditor)?.FileSaved(FileUrl);
         }
 
         public string TrySelectOrCreateBookmark(object refw)

@@ -14,27 +14,6 @@ using Xunit;
 
 namespace Tests
 {
-    // Replaces the settings file while a test runs, and puts the old one back.
-    public sealed class Settings : IDisposable
-    {
-        private readonly string mSaved;
-
-        public Settings(params string[] lines)
-        {
-            Directory.CreateDirectory(Path.GetDirectoryName(Registry.SettingsPath));
-            mSaved = File.Exists(Registry.SettingsPath) ? File.ReadAllText(Registry.SettingsPath) : null;
-            File.WriteAllLines(Registry.SettingsPath, lines);
-        }
-
-        public void Dispose()
-        {
-            if (mSaved == null)
-                File.Delete(Registry.SettingsPath);
-            else
-                File.WriteAllText(Registry.SettingsPath, mSaved);
-        }
-    }
-
     public class CaptureTests
     {
         private static void Picture(string path, int width, int height)

@@ -16,25 +16,6 @@ namespace Tests
 {
     public class ImportTests
     {
-        private static void WithSettings(string settings, Action action)
-        {
-            string path = Registry.SettingsPath;
-            string old = File.Exists(path) ? File.ReadAllText(path) : null;
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllText(path, settings);
-            try
-            {
-                action();
-            }
-            finally
-            {
-                if (old == null)
-                    File.Delete(path);
-                else
-                    File.WriteAllText(path, old);
-            }
-        }
-
         // The next wizard gets a project name and parent folder (and a source where given); [0] gets the source it showed.
         private static string[] AnswerWizard(string name, string parent, string source = null)
         {
@@ -89,7 +70,8 @@ namespace Tests
                 { new FileImportProjectFromDitaCommand(), "topic.dita" },
                 { new FileImportProjectFromHtmlCommand(), "page.htm" },
             };
-            WithSettings("Office/DontUseExcel=true\nFrameMaker=" + frameMaker + "\n", () => Ui.Run(editor =>
+            using (new Settings("Office/DontUseExcel=true", "FrameMaker=" + frameMaker))
+            Ui.Run(editor =>
             {
                 int i = 0;
                 foreach (KeyValuePair<Command, string> import in imports)
@@ -105,20 +87,21 @@ namespace Tests
                     AssertOpen(editor, parent, name);
                     Assert.True(File.Exists(Path.Combine(parent, name, "Content", import.Value ?? "Topic.htm")), import.Key.GetType().Name);
                 }
-            }));
+            });
         }
 
         [Fact]
         public void ExcelImportWithoutExcelSaysItIsNotInstalled()
         {
-            WithSettings("", () => Ui.Run(editor =>
+            using (new Settings())
+            Ui.Run(editor =>
             {
                 var messages = new List<string>();
                 Ui.AnswerMessage(messages);
                 Ui.Command(editor, new FileImportProjectFromExcelCommand());
                 Assert.Contains("Excel is not installed", messages.Single());
                 Assert.Null(editor.Project);
-            }));
+            });
         }
 
         [Fact]

@@ -25,22 +25,6 @@ namespace Tests
             return new Url(path);
         }
 
-        // A message box that comes up while another dialog is still open.
-        private static void AnswerLaterMessage(List<string> messages)
-        {
-            EventHandler handler = null;
-            handler = (s, e) =>
-            {
-                Form form = System.Windows.Forms.Application.OpenForms.OfType<Form>().LastOrDefault(f => f.Visible && f.Modal && f.Controls["Message"] != null);
-                if (form == null)
-                    return;
-                System.Windows.Forms.Application.Idle -= handler;
-                messages.Add(form.Controls["Message"].Text);
-                ((Button)form.Controls.Find("OK", true)[0]).PerformClick();
-            };
-            System.Windows.Forms.Application.Idle += handler;
-        }
-
         [Fact]
         public void AnOutsideImageIsCopiedIntoContent()
         {
@@ -79,7 +63,7 @@ namespace Tests
                 File.WriteAllText(outside, "outside");
 
                 var messages = new List<string>();
-                AnswerLaterMessage(messages);
+                Ui.AnswerMessage(messages);
                 Ui.Answer<SelectHelpFileDialog>(d =>
                 {
                     Ui.Field(d, "File", outside);

@@ -25,23 +25,6 @@ namespace Tests
             return "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<html><head><title>T</title></head><body>" + body + "</body></html>";
         }
 
-        // Message boxes are answered with OK, while a progress dialog (also modal) may be up.
-        private static void AnswerMessages(List<string> messages, int count)
-        {
-            EventHandler handler = null;
-            handler = (s, e) =>
-            {
-                Form box = System.Windows.Forms.Application.OpenForms.OfType<Form>().LastOrDefault(f => f.Visible && f.Modal && f.Controls["Message"] != null);
-                if (box == null)
-                    return;
-                messages.Add(box.Controls["Message"].Text);
-                if (messages.Count == count)
-                    System.Windows.Forms.Application.Idle -= handler;
-                ((Button)box.Controls.Find("OK", true)[0]).PerformClick();
-            };
-            System.Windows.Forms.Application.Idle += handler;
-        }
-
         private static string[] Attributes(IUrl topic, string name)
         {
             var doc = new XmlDocument();
@@ -62,13 +45,13 @@ namespace Tests
                 editor.Open(project);
                 var messages = new List<string>();
 
-                AnswerMessages(messages, 1);
+                Ui.AnswerMessage(messages, "OK", 1);
                 editor.ApplyAltAndScreenTipToProject(chart, "Chart", "Sales chart");
                 Assert.Equal("Files Updated: 2\nLinks Updated: 3", messages.Last());
                 Assert.Equal(new[] { "Chart", "Chart" }, Attributes(a, "alt"));
                 Assert.Equal(new[] { "Sales chart", "" }, Attributes(b, "title"));
 
-                AnswerMessages(messages, 2);
+                Ui.AnswerMessage(messages, "OK", 2);
                 editor.ApplyAltAndScreenTipToProject(chart, "", "");
                 Assert.Equal("Files Updated: 2\nLinks Updated: 3", messages.Last());
                 Assert.DoesNotContain("alt=", File.ReadAllText(a.ToFileSystemPath()));
@@ -86,7 +69,7 @@ namespace Tests
                 editor.Open(project);
                 var messages = new List<string>();
 
-                AnswerMessages(messages, 1);
+                Ui.AnswerMessage(messages, "OK", 1);
                 editor.ApplyAltAndScreenTipToProject(unused, "Chart", "Sales chart");
                 Assert.Equal(new[] { "There were no links that needed to be updated." }, messages);
             });

@@ -15,6 +15,15 @@ namespace Tests
     // Starts the main window as Program does, on a thread of its own, and answers its dialogs.
     public static class Ui
     {
+        private static readonly System.Collections.Generic.List<EventHandler> mHandlers = new System.Collections.Generic.List<EventHandler>();
+
+        // Answers wait for the application's idle time; those a test left unused are dropped when it ends.
+        public static void OnIdle(EventHandler handler)
+        {
+            mHandlers.Add(handler);
+            System.Windows.Forms.Application.Idle += handler;
+        }
+
         public static void Run(Action<CatapultFullDependencyMdiEditor> test)
         {
             Exception error = null;
@@ -34,6 +43,8 @@ namespace Tests
                 }
                 finally
                 {
+                    mHandlers.ForEach(h => System.Windows.Forms.Application.Idle -= h);
+                    mHandlers.Clear();
                     editor.Dispose();
                 }
             });
@@ -73,18 +84,50 @@ namespace Tests
                 fill?.Invoke(form);
                 ((Button)form.Controls.Find(button, true)[0]).PerformClick();
             };
-            System.Windows.Forms.Application.Idle += handler;
+            OnIdle(handler);
         }
 
-        // The next message box: its text goes to messages, then it is answered with button.
-        public static void AnswerMessage(System.Collections.Generic.List<string> messages, string button = "OK")
+        // The next count message boxes (forms with a "Message" label): their texts go to messages, each is answered with button.
+        public static void AnswerMessage(System.Collections.Generic.List<string> messages, string button = "OK", int count = 1)
         {
-            Answer<Form>(f => messages.Add(f.Controls["Message"].Text), button);
+            EventHandler handler = null;
+            handler = (s, e) =>
+            {
+                Form box = System.Windows.Forms.Application.OpenForms.OfType<Form>().LastOrDefault(f => f.Visible && f.Modal && f.Controls["Message"] != null);
+                if (box == null)
+                    return;
+                messages.Add(box.Controls["Message"].Text);
+                if (--count == 0)
+                    System.Windows.Forms.Application.Idle -= handler;
+                ((Button)box.Controls.Find(button, true)[0]).PerformClick();
+            };
+            OnIdle(handler);
         }
 
         public static void Field(Form form, string name, string text)
         {
             form.Controls.Find(name, true)[0].Text = text;
+        }
+    }
+
+    // Replaces the settings file while a test runs, and puts the old one back.
+    public sealed class Settings : IDisposable
+    {
+        private readonly string mSaved;
+
+        public Settings(params string[] lines)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Registry.SettingsPath));
+            mSaved = File.Exists(Registry.SettingsPath) ? File.ReadAllText(Registry.SettingsPath) : null;
+            File.WriteAllLines(Registry.SettingsPath, lines);
+        }
+
+        public void Dispose()
+        {
+            if (mSaved == null)
+                File.Delete(Registry.SettingsPath);
+            else
+                File.WriteAllText(Registry.SettingsPath, mSaved);
         }
     }
 
