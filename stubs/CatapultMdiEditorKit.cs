@@ -391,6 +391,8 @@ namespace TELTATRO.CatapultMdiEditorKit
             view.Width = 260;
             pane.View = view;
             Controls.Add(view);
+            // The menu bar docks first, so it spans the whole window above the panes.
+            mMenu.SendToBack();
         }
 
         protected virtual IPaneView NewPaneView(Pane pane)
