@@ -9,7 +9,7 @@ namespace TELTATRO.CatapultConfluenceImportUserInterfaceKit
 {
     public class ConfluenceImportWizardViewModel : ImportWizardViewModel
     {
-        public ConfluenceImportWizardViewModel(CatapultImportConfluenceFile file, PropertyBag properties, bool b1, bool fromNew, bool b2) : base(null, null)
+        public ConfluenceImportWizardViewModel(CatapultImportConfluenceFile file, PropertyBag properties, bool b1, bool fromNew, bool b2) : base(null, null, fromNew)
         {
         }
     }
@@ -21,6 +21,7 @@ namespace TELTATRO.CatapultConfluenceImportUserInterfaceKit
             this.BuildImport("Import Confluence Space", model);
         }
 
+        // ShowDialog has closed the window by then; it holds nothing else to release.
         public void Dispose()
         {
         }

@@ -7,6 +7,7 @@ namespace TELTATRO.CatapultDitaImportUserInterfaceKit
     {
         public ImportWizardDialog(bool fromNew) : base("Import DITA", "DITA files:")
         {
+            FromNew = fromNew;
         }
     }
 }

@@ -7,6 +7,7 @@ namespace TELTATRO.CatapultFrameImportUserInterfaceKit
     {
         public ImportWizardDialog(bool fromNew) : base("Import FrameMaker", "FrameMaker documents:")
         {
+            FromNew = fromNew;
         }
     }
 }

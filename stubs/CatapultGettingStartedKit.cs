@@ -35,6 +35,9 @@ namespace TELTATRO.CatapultGettingStartedKit
         public UrlList DroppedUrls { set { SetSource(value); } }
         protected IUrl Template { get; set; }
 
+        // False: the documents go into the open project, where there is one, rather than into a new project.
+        protected bool FromNew { get; set; } = true;
+
         protected void SetSource(UrlList urls)
         {
             FieldsPanel.Controls["Source"].Text = String.Join(";", urls.Select(u => u.ToFileSystemPath()));
@@ -44,6 +47,9 @@ namespace TELTATRO.CatapultGettingStartedKit
         protected internal override bool OnAccept()
         {
             string[] sources = mHasSource ? Field("Source").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries) : new string[0];
+            NewProjectFileUrl = FromNew ? null : ImportIntoOpenProject(sources, null);
+            if (NewProjectFileUrl != null)
+                return true;
             if (mSourceIsProject)
             {
                 Template = sources.Length == 0 ? null : FindProjectFile(sources[0]);
@@ -76,11 +82,26 @@ namespace TELTATRO.CatapultGettingStartedKit
             }
 
             IUrl projectFile = CatapultProject.Create(new Url(Path.GetFullPath(parentFolder).TrimEnd('/', '\\') + "/"), name, template);
-            string content = Path.Combine(projectFile.ToFolder().AddFolder("Content").ToFileSystemPath(), importFolder ?? "");
+            CopyInto(new CatapultProject(projectFile), sources, importFolder);
+            return projectFile;
+        }
+
+        // The open project's file once the sources are copied into it; null with no project open.
+        public static IUrl ImportIntoOpenProject(IEnumerable<string> sources, string importFolder)
+        {
+            CatapultProject project = ((CatapultMdiEditor)TELTATRO.AppKit.Application.Shared.PrimaryMdiEditor).Project;
+            if (project == null)
+                return null;
+            CopyInto(project, sources, importFolder);
+            return FileSystem.Shared.CollectFiles(project.BaseUrl, "*." + CatapultProject.Extension)[0];
+        }
+
+        private static void CopyInto(CatapultProject project, IEnumerable<string> sources, string importFolder)
+        {
+            string content = Path.Combine(project.ContentFolder.ToFileSystemPath(), importFolder ?? "");
             Directory.CreateDirectory(content);
             foreach (string source in sources)
                 Copy(source, content);
-            return projectFile;
         }
 
         private static void Copy(string source, string folder)
@@ -100,8 +121,11 @@ namespace TELTATRO.CatapultGettingStartedKit
     // What the WPF import windows show and do: the same fields and the same plain import as ProjectWizardDialog.
     public class ImportWizardViewModel
     {
-        public ImportWizardViewModel(UrlList files, string importFolder)
+        private readonly bool mFromNew;
+
+        public ImportWizardViewModel(UrlList files, string importFolder, bool fromNew)
         {
+            mFromNew = fromNew;
             Source = files == null ? "" : String.Join(";", files.Select(u => u.ToFileSystemPath()));
             ImportFolder = importFolder;
             ParentFolder = Url.UserDocumentsPath.ToFileSystemPath();
@@ -115,7 +139,8 @@ namespace TELTATRO.CatapultGettingStartedKit
         // The handlers leave opening the new project to the window.
         public bool Accept()
         {
-            IUrl projectFile = ProjectWizardDialog.CreateProject(ParentFolder, ProjectName ?? "", null, Source.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries), ImportFolder);
+            string[] sources = Source.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+            IUrl projectFile = (mFromNew ? null : ProjectWizardDialog.ImportIntoOpenProject(sources, ImportFolder)) ?? ProjectWizardDialog.CreateProject(ParentFolder, ProjectName ?? "", null, sources, ImportFolder);
             if (projectFile == null)
                 return false;
             ((CatapultMdiEditor)TELTATRO.AppKit.Application.Shared.PrimaryMdiEditor).Open(projectFile);

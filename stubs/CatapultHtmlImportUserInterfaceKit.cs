@@ -8,6 +8,7 @@ namespace TELTATRO.CatapultHtmlImportUserInterfaceKit
     {
         public ImportWizardDialog(bool fromNew, bool b) : base("Import HTML", "HTML files or folders:")
         {
+            FromNew = fromNew;
         }
 
         public CatapultProject Project { get; set; }

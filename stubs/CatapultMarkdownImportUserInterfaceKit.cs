@@ -9,7 +9,7 @@ namespace TELTATRO.CatapultMarkdownImportUserInterfaceKit
 {
     public class MarkdownImportWizardViewModel : ImportWizardViewModel
     {
-        public MarkdownImportWizardViewModel(CatapultImportMarkdownFile file, PropertyBag properties, bool b1, bool fromNew, bool b2) : base(file.Files, file.ImportFolder)
+        public MarkdownImportWizardViewModel(CatapultImportMarkdownFile file, PropertyBag properties, bool b1, bool fromNew, bool b2) : base(file.Files, file.ImportFolder, fromNew)
         {
         }
     }
@@ -21,6 +21,7 @@ namespace TELTATRO.CatapultMarkdownImportUserInterfaceKit
             this.BuildImport("Import Markdown Files", model);
         }
 
+        // ShowDialog has closed the window by then; it holds nothing else to release.
         public void Dispose()
         {
         }

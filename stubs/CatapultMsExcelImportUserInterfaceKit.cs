@@ -7,6 +7,7 @@ namespace TELTATRO.CatapultMsExcelImportUserInterfaceKit
     {
         public ImportWizardDialog(bool fromNew) : base("Import Excel", "Excel workbooks:")
         {
+            FromNew = fromNew;
         }
     }
 }

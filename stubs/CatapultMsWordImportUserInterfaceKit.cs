@@ -9,7 +9,7 @@ namespace TELTATRO.CatapultMsWordImportUserInterfaceKit
 {
     public class WordImportWizardViewModel : ImportWizardViewModel
     {
-        public WordImportWizardViewModel(CatapultImportWordFile file, PropertyBag properties, bool b1, bool fromNew, bool b2) : base(file.Files, file.ImportFolder)
+        public WordImportWizardViewModel(CatapultImportWordFile file, PropertyBag properties, bool b1, bool fromNew, bool b2) : base(file.Files, file.ImportFolder, fromNew)
         {
         }
     }
@@ -21,6 +21,7 @@ namespace TELTATRO.CatapultMsWordImportUserInterfaceKit
             this.BuildImport("Import Word Documents", model);
         }
 
+        // ShowDialog has closed the window by then; it holds nothing else to release.
         public void Dispose()
         {
         }

@@ -353,6 +353,7 @@ namespace TELTATRO.CatapultWpfKit
         public MicroContentFileItem SelectedFile { get; private set; }
         public MicroContentModel MicroContentItem { get; private set; }
 
+        // ShowDialog has closed the window by then; it holds nothing else to release.
         public void Dispose()
         {
         }
@@ -383,6 +384,7 @@ namespace TELTATRO.CatapultWpfKit
         public MicroContentModel ActiveContent { get; private set; }
         public MicroContentPhraseBaseModel SelectedAlternative { get; private set; }
 
+        // ShowDialog has closed the window by then; it holds nothing else to release.
         public void Dispose()
         {
         }
@@ -403,6 +405,7 @@ namespace TELTATRO.CatapultWpfKit
 
         public bool RemoveLinkedMicroContent { get; private set; }
 
+        // ShowDialog has closed the window by then; it holds nothing else to release.
         public void Dispose()
         {
         }

@@ -5,9 +5,11 @@ using TELTATRO.CatapultProjectKit;
 
 namespace TELTATRO.FileBrowserKit
 {
-    // A bare name is taken in InitialDirectory; FileName is then the full path.
+    // A bare name is taken in InitialDirectory and given the filter's first extension; FileName is then the full path.
     public class CustomSaveFileDialog : Dialog
     {
+        private string mExtension;
+
         public CustomSaveFileDialog(ProjectRfs rfs)
         {
             AddField("FileName", "File name:");
@@ -27,6 +29,8 @@ namespace TELTATRO.FileBrowserKit
 
         public void AddFilterExtensionList(string name, string extensions)
         {
+            if (mExtension == null)
+                mExtension = extensions.Split(';')[0];
         }
 
         protected internal override bool OnAccept()
@@ -36,6 +40,8 @@ namespace TELTATRO.FileBrowserKit
 
             if (!Path.IsPathRooted(FileName))
                 FileName = Path.Combine(InitialDirectory ?? "", FileName.Trim());
+            if (mExtension != null && !Path.HasExtension(FileName))
+                FileName += "." + mExtension;
             return true;
         }
     }

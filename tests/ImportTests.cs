@@ -91,6 +91,22 @@ namespace Tests
         }
 
         [Fact]
+        public void TheNewVariantWithAProjectOpenImportsIntoThatProject()
+        {
+            Ui.Run(editor =>
+            {
+                IUrl project = Sample.Project();
+                editor.Open(project);
+                string source = Path.Combine(Sample.TempFolder(), "topic.dita");
+                File.WriteAllText(source, "<topic/>");
+                AnswerWizard("Unused", Sample.TempFolder(), source);
+                Ui.Command(editor, new FileImportProjectNewFromDitaCommand());
+                Assert.Equal(project.ToFolder().ToString(), editor.Project.BaseUrl.ToString());
+                Assert.True(project.ToFolder().AddFile("Content/topic.dita").DoesFileExist());
+            });
+        }
+
+        [Fact]
         public void ExcelImportWithoutExcelSaysItIsNotInstalled()
         {
             using (new Settings())
