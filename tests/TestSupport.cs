@@ -71,7 +71,7 @@ namespace Tests
             return cc;
         }
 
-        // The next modal form of type T is answered: fill sets its fields, then its button named button is clicked.
+        // The next modal form of type T is answered: fill sets its fields, then its button named button (if any) is clicked.
         public static void Answer<T>(Action<T> fill = null, string button = "OK") where T : Form
         {
             EventHandler handler = null;
@@ -82,7 +82,8 @@ namespace Tests
                     return;
                 System.Windows.Forms.Application.Idle -= handler;
                 fill?.Invoke(form);
-                ((Button)form.Controls.Find(button, true)[0]).PerformClick();
+                if (button != null)
+                    ((Button)form.Controls.Find(button, true)[0]).PerformClick();
             };
             OnIdle(handler);
         }
