@@ -68,7 +68,7 @@ namespace TELTATRO.CatapultMdiEditorKit
                 Item("Launch Capture", new ToolsLaunchCaptureCommand()),
                 Item("Manage Templates...", new ToolsManageTemplatesCommand()),
                 Item("Text Analysis", new ToolsTextAnalysisPaneCommand()));
-            mMenu.Items.Add(Item("Table Style", new MenuTableStyleCommand()));
+            mMenu.Items.Add(Item("Table Style", new MenuTableStyleCommand(), NoItems()));
         }
 
         public bool SupportsReviews { get { return true; } }
@@ -111,6 +111,12 @@ namespace TELTATRO.CatapultMdiEditorKit
             return item;
         }
 
+        // Stands in a menu whose items are loaded when it opens, while it has none, so that it still opens.
+        private static ToolStripMenuItem NoItems()
+        {
+            return new ToolStripMenuItem("(none)") { Enabled = false };
+        }
+
         private void AddMenu(string text, params ToolStripMenuItem[] items)
         {
             mMenu.Items.Add(Item(text, null, items));
@@ -128,6 +134,8 @@ namespace TELTATRO.CatapultMdiEditorKit
                     menu.DropDownItems.Clear();
                     foreach (Command itemCommand in cc.Items)
                         menu.DropDownItems.Add(Item(itemCommand.ToString(), itemCommand));
+                    if (cc.Items.Count == 0)
+                        menu.DropDownItems.Add(NoItems());
                 }
             }
 
