@@ -174,13 +174,15 @@ namespace TELTATRO.AppKit
 
         public IUrl FileUrl { get; private set; }
         public string OpenAs { get; set; }
-        public FileArchive RootFileArchive { get; set; }
+        public FileArchive RootFileArchive { get; private set; }
         public IPaneView PaneView { get; protected set; }
 
         public virtual void LoadUrl(IUrl url)
         {
             FileUrl = url;
             Text = url.GetFileNameAndExtension();
+            if (url.HasExtensionIn(FileExtensions.ReviewPackage))
+                RootFileArchive = new FileArchive(url);
             if (url.DoesFileExist())
                 Controls.Add(new TextBox { Name = "Content", Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Both, Dock = DockStyle.Fill, Text = File.ReadAllText(url.ToFileSystemPath()) });
         }

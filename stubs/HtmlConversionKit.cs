@@ -23,7 +23,7 @@ namespace TELTATRO.HtmlConversionKit
         public UrlList OriginalPreviewFiles { get; } = new UrlList();
         public AppExecContext ExecContext { get; } = new AppExecContext();
 
-        // In preview mode the result goes to a temporary file beside a copy of the original; otherwise over the original.
+        // The result goes to a temporary file beside a copy of the original; Save then writes it over the original.
         public void Convert(UrlList urls)
         {
             foreach (Url url in urls)
@@ -31,13 +31,6 @@ namespace TELTATRO.HtmlConversionKit
                 try
                 {
                     mConverted[url.ToString()] = ToXhtml(File.ReadAllText(url.ToFileSystemPath()));
-                    if (!PreviewMode)
-                    {
-                        Save(url.ToUrlList());
-                        ConvertedFiles.Add(url);
-                        continue;
-                    }
-
                     string folder = Path.Combine(Path.GetTempPath(), "catapult-preview", Guid.NewGuid().ToString("N"));
                     Directory.CreateDirectory(Path.Combine(folder, "original"));
                     string original = Path.Combine(folder, "original", url.Name);
