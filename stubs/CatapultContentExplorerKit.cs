@@ -36,11 +36,8 @@ namespace TELTATRO.CatapultContentExplorerKit
         {
             mProject = project;
             Text = "Select Topic";
-            foreach (Url url in FileSystem.Shared.CollectFiles(project.ContentFolder, "*", FileTreeOperation.Deep))
-            {
-                if (url.HasExtensionIn(FileExtensions.XhtmlFile))
-                    mTopics.Items.Add(url.ToRelative(project.ContentFolder).ToString());
-            }
+            foreach (Url url in project.CollectContentFiles(project.ContentFolder, FileExtensions.XhtmlFile))
+                mTopics.Items.Add(url.ToRelative(project.ContentFolder).ToString());
             FieldsPanel.Controls.Add(mTopics);
         }
 

@@ -21,8 +21,7 @@ namespace TELTATRO.CatapultPublishingKit
         public bool Run(CatapultTargetFile file)
         {
             IUrl output = mProject.OutputFolder.AddFolder(file.Url.GetFileName());
-            UrlList topics = FileSystem.Shared.CollectFiles(mProject.ContentFolder, "*", FileTreeOperation.Deep);
-            topics.RemoveAll(t => !t.HasExtensionIn(FileExtensions.XhtmlFile));
+            UrlList topics = mProject.CollectContentFiles(mProject.ContentFolder, FileExtensions.XhtmlFile);
             foreach (Url topic in topics)
             {
                 IUrl target = new Url(output, topic.ToRelative(mProject.ContentFolder).ToString());

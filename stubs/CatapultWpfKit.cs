@@ -39,7 +39,7 @@ namespace TELTATRO.CatapultWpfKit
         {
             Items.Clear();
             if (project != null)
-                Items.AddRange(FileSystem.Shared.CollectFiles(project.ContentFolder, "*.css", FileTreeOperation.Deep).Select(u => u.ToRelative(project.ContentFolder).ToString()).ToArray());
+                Items.AddRange(project.CollectContentFiles(project.ContentFolder, "css").Select(u => u.ToRelative(project.ContentFolder).ToString()).ToArray());
         }
     }
 

@@ -7,6 +7,7 @@ using System.Xml;
 using TELTATRO.AppKit;
 using TELTATRO.CatapultProjectKit;
 using TELTATRO.CoreKit;
+using TELTATRO.XmlKit;
 
 namespace TELTATRO.XmlEditorKit
 {
@@ -107,7 +108,7 @@ namespace TELTATRO.XmlEditorKit
     public class XmlEditor : Editor
     {
         private static AppExecContext mContext;
-        private readonly XmlDocument mDocument = new XmlDocument { XmlResolver = null, PreserveWhitespace = true };
+        private readonly XmlDocument mDocument = new XmlDocument();
 
         public XmlEditor()
         {
@@ -138,7 +139,7 @@ namespace TELTATRO.XmlEditorKit
 
             try
             {
-                mDocument.Load(url.ToFileSystemPath());
+                XmlDocumentWrapper.Load(mDocument, url);
             }
             catch (XmlException ex)
             {

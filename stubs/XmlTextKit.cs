@@ -95,7 +95,7 @@ namespace TELTATRO.XmlTextKit
             var res = new List<Command>();
             if (first.Project != null)
             {
-                foreach (Url style in FileSystem.Shared.CollectFiles(first.Project.ContentFolder, "*." + XmlTableStyle.Extension, FileTreeOperation.Deep))
+                foreach (Url style in first.Project.CollectContentFiles(first.Project.ContentFolder, XmlTableStyle.Extension))
                     res.Add(new ApplyTableStyleCommand(style));
             }
             return res;
