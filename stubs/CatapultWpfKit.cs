@@ -11,6 +11,7 @@ using TELTATRO.CatapultMdiEditorApi;
 using TELTATRO.CatapultMdiEditorKit;
 using TELTATRO.CatapultProjectKit;
 using TELTATRO.CoreKit;
+using TELTATRO.XmlKit;
 using TELTATRO.WpfKit.Extensions;
 
 namespace TELTATRO.CatapultWpfKit
@@ -149,7 +150,7 @@ namespace TELTATRO.CatapultWpfKit
             try
             {
                 var doc = new XmlDocument();
-                doc.Load(url.ToFileSystemPath());
+                XmlDocumentWrapper.Load(doc, url);
                 return doc;
             }
             catch (Exception)

@@ -2,6 +2,7 @@
 using System.Xml;
 using TELTATRO.CommonInterfacesKit;
 using TELTATRO.CoreKit;
+using TELTATRO.XmlKit;
 using TELTATRO.XmlTextKit;
 
 namespace TELTATRO.XmlPageKit
@@ -12,8 +13,8 @@ namespace TELTATRO.XmlPageKit
 
         public void Load(IUrl url)
         {
-            Document = new XmlDocument { XmlResolver = null };
-            Document.Load(url.ToFileSystemPath());
+            Document = new XmlDocument();
+            XmlDocumentWrapper.Load(Document, url);
         }
     }
 
