@@ -1,5 +1,4 @@
 // Stands in for TELTATRO.CatapultConfluenceImportUserInterfaceKit: the Confluence import window (WPF) and its view model.
-using System;
 using TELTATRO.CatapultGettingStartedKit;
 using TELTATRO.CatapultProjectKit;
 using TELTATRO.CoreKit;
@@ -14,16 +13,11 @@ namespace TELTATRO.CatapultConfluenceImportUserInterfaceKit
         }
     }
 
-    public class ConfluenceImportWizardWindow : System.Windows.Window, IDisposable
+    public class ConfluenceImportWizardWindow : DialogWindow
     {
         public ConfluenceImportWizardWindow(ConfluenceImportWizardViewModel model)
         {
             this.BuildImport("Import Confluence Space", model);
-        }
-
-        // ShowDialog has closed the window by then; it holds nothing else to release.
-        public void Dispose()
-        {
         }
     }
 }

@@ -1,5 +1,4 @@
 // Stands in for TELTATRO.CatapultMarkdownImportUserInterfaceKit: the Markdown import window (WPF) and its view model.
-using System;
 using TELTATRO.CatapultGettingStartedKit;
 using TELTATRO.CatapultProjectKit;
 using TELTATRO.CoreKit;
@@ -14,16 +13,11 @@ namespace TELTATRO.CatapultMarkdownImportUserInterfaceKit
         }
     }
 
-    public class MarkdownImportWizardWindow : System.Windows.Window, IDisposable
+    public class MarkdownImportWizardWindow : DialogWindow
     {
         public MarkdownImportWizardWindow(MarkdownImportWizardViewModel model)
         {
             this.BuildImport("Import Markdown Files", model);
-        }
-
-        // ShowDialog has closed the window by then; it holds nothing else to release.
-        public void Dispose()
-        {
         }
     }
 }

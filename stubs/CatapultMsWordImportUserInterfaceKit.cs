@@ -1,5 +1,4 @@
 // Stands in for TELTATRO.CatapultMsWordImportUserInterfaceKit: the Word import window (WPF) and its view model.
-using System;
 using TELTATRO.CatapultGettingStartedKit;
 using TELTATRO.CatapultProjectKit;
 using TELTATRO.CoreKit;
@@ -14,16 +13,11 @@ namespace TELTATRO.CatapultMsWordImportUserInterfaceKit
         }
     }
 
-    public class WordImportWizardWindow : System.Windows.Window, IDisposable
+    public class WordImportWizardWindow : DialogWindow
     {
         public WordImportWizardWindow(WordImportWizardViewModel model)
         {
             this.BuildImport("Import Word Documents", model);
-        }
-
-        // ShowDialog has closed the window by then; it holds nothing else to release.
-        public void Dispose()
-        {
         }
     }
 }

@@ -320,7 +320,7 @@ namespace TELTATRO.CatapultWpfKit
     }
 
     // The user enters a phrase and picks the set that gets it.
-    public class MicroContentPhraseDialog : System.Windows.Window, IDisposable
+    public class MicroContentPhraseDialog : DialogWindow
     {
         public enum DialogMode
         {
@@ -353,15 +353,10 @@ namespace TELTATRO.CatapultWpfKit
         public string MicroContentPhrase { get; private set; }
         public MicroContentFileItem SelectedFile { get; private set; }
         public MicroContentModel MicroContentItem { get; private set; }
-
-        // ShowDialog has closed the window by then; it holds nothing else to release.
-        public void Dispose()
-        {
-        }
     }
 
     // The user picks one of the items linked to a topic.
-    public class MicroContentSelectDialog : System.Windows.Window, IDisposable
+    public class MicroContentSelectDialog : DialogWindow
     {
         public MicroContentSelectDialog(Dictionary<MicroContentSet, MicroContentModel[]> linked)
         {
@@ -384,15 +379,10 @@ namespace TELTATRO.CatapultWpfKit
         public MicroContentSet ActiveSet { get; private set; }
         public MicroContentModel ActiveContent { get; private set; }
         public MicroContentPhraseBaseModel SelectedAlternative { get; private set; }
-
-        // ShowDialog has closed the window by then; it holds nothing else to release.
-        public void Dispose()
-        {
-        }
     }
 
     // Asks whether the linked items go away with the link, or keep the removed content as their response.
-    public class MicroContentUnlinkDialog : System.Windows.Window, IDisposable
+    public class MicroContentUnlinkDialog : DialogWindow
     {
         public MicroContentUnlinkDialog(Dictionary<MicroContentSet, MicroContentModel[]> linked)
         {
@@ -405,10 +395,5 @@ namespace TELTATRO.CatapultWpfKit
         }
 
         public bool RemoveLinkedMicroContent { get; private set; }
-
-        // ShowDialog has closed the window by then; it holds nothing else to release.
-        public void Dispose()
-        {
-        }
     }
 }

@@ -7,6 +7,14 @@ using TELTATRO.CatapultGettingStartedKit;
 
 namespace TELTATRO.WpfKit.Extensions
 {
+    // A WPF dialog that callers keep in a using block: ShowDialog has closed it by then, and it holds nothing else to release.
+    public class DialogWindow : Window, IDisposable
+    {
+        public void Dispose()
+        {
+        }
+    }
+
     public static class WindowExtensions
     {
         // The main window is a Windows Forms form, so it owns the WPF window through its handle.
