@@ -148,7 +148,6 @@ namespace TELTATRO.CaptureControllerKit
         }
     }
 
-    // The user names the image, and its folder (relative to the base folder) where that may change.
     public class CaptureDialog : Dialog
     {
         private readonly IUrl mBaseFolder;
@@ -185,7 +184,6 @@ namespace TELTATRO.CaptureControllerKit
         }
     }
 
-    // Lists the captures that OK takes again.
     public class RebuildCapturesDialog : Dialog
     {
         public RebuildCapturesDialog(UrlList urls)

@@ -26,7 +26,6 @@ namespace TELTATRO.CatapultContentExplorerKit
         }
     }
 
-    // Lists the project's topics; OK returns the chosen one.
     public class SelectTopicCustomOpenFileDialog : Dialog
     {
         private readonly CatapultProject mProject;

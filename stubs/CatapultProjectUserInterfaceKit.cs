@@ -10,7 +10,6 @@ using TELTATRO.CoreKit;
 
 namespace TELTATRO.CatapultProjectUserInterfaceKit
 {
-    // Recomputes the project's concept set (from the one changed file, when given) under a progress bar.
     public class ComputeGlobalConceptSetFileProgressDialog : ThreadProgressDialog
     {
         public ComputeGlobalConceptSetFileProgressDialog()
@@ -88,7 +87,6 @@ namespace TELTATRO.CatapultProjectUserInterfaceKit
         }
     }
 
-    // Copies a file into the project, making its folders; the copy's url is returned (null after an error).
     public class CopyToProjectController
     {
         private readonly CatapultMdiEditor mEditor;
@@ -117,7 +115,6 @@ namespace TELTATRO.CatapultProjectUserInterfaceKit
         }
     }
 
-    // The user names a project file; the source file is copied into that project's content folder.
     public class CopyToSelectedProjectDialog : Dialog
     {
         public CopyToSelectedProjectDialog()
@@ -173,7 +170,6 @@ namespace TELTATRO.CatapultProjectUserInterfaceKit
             return new Url(Project.ContentFolder, Field("File").Trim());
         }
 
-        // With CheckTopicLink the help file has to be there.
         protected internal override bool OnAccept()
         {
             if (Field("File").Trim().Length == 0 || (CheckTopicLink && !GetSelectedFile().DoesFileExist()))

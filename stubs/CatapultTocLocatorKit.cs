@@ -5,7 +5,6 @@ using TELTATRO.CatapultProjectKit;
 
 namespace TELTATRO.CatapultTocLocatorKit
 {
-    // The locator has no commands in the menus; it only follows the current project.
     public class LocatorController : IResponder
     {
         public LocatorController(object first, CatapultMdiEditor editor)

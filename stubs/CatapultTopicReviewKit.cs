@@ -4,7 +4,6 @@ using TELTATRO.CatapultMdiEditorKit;
 
 namespace TELTATRO.CatapultTopicReviewKit
 {
-    // Reviews have no commands in the menus, so the controller handles none.
     public class TopicReviewController : IResponder
     {
         public TopicReviewController(CatapultMdiEditor editor)

@@ -1,5 +1,4 @@
 // Stands in for TELTATRO.CommonInterfacesKit: the services that editors ask of the main window, and the Office checks.
-using System.Windows.Forms;
 using TELTATRO.CoreKit;
 
 namespace TELTATRO.CommonInterfacesKit
@@ -114,7 +113,6 @@ namespace TELTATRO.CommonInterfacesKit
             return mInstalled;
         }
 
-        // The program is only looked up, never started, so there is nothing to quit.
         public void Quit(bool save)
         {
         }

@@ -32,7 +32,6 @@ namespace TELTATRO.CssKit
         }
     }
 
-    // A page that edits one CSS property of the SourceTag element; an entered value goes to the new bag.
     public class CssPropertyDialogPage : Dialog
     {
         private readonly string mProperty;

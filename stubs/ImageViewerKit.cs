@@ -13,7 +13,6 @@ namespace TELTATRO.ImageViewerKit
 
         public static ImageManager Instance { get { return mInstance; } }
 
-        // The most recent first, ten at most.
         public void AddToRecent(Url url)
         {
             if (url == null)

@@ -14,7 +14,6 @@ namespace TELTATRO.SpellCheckKit
 
     public static class SpellCheckPaneViews
     {
-        // The spell checker has no commands of its own in the menus, so it handles nothing ahead of the editor.
         public static bool OnCommand(CatapultMdiEditor editor, CommandContext cc)
         {
             return false;

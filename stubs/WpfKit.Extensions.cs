@@ -7,7 +7,7 @@ using TELTATRO.CatapultGettingStartedKit;
 
 namespace TELTATRO.WpfKit.Extensions
 {
-    // A WPF dialog that callers keep in a using block: ShowDialog has closed it by then, and it holds nothing else to release.
+    // ShowDialog has closed the window before its using block ends; it holds nothing else to release.
     public class DialogWindow : Window, IDisposable
     {
         public void Dispose()
@@ -24,7 +24,6 @@ namespace TELTATRO.WpfKit.Extensions
             window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
         }
 
-        // Fields above OK and Cancel; OK closes the window with true when accept agrees.
         public static StackPanel Build(this Window window, string title, Func<bool> accept)
         {
             var fields = new StackPanel { Margin = new Thickness(8), MinWidth = 380 };

@@ -18,7 +18,6 @@ namespace TELTATRO.XmlEditorKit
         public bool IsSimpleTextSelection { get; set; }
     }
 
-    // The general picture page: the user enters the image file.
     public class ImageGeneralDialogPage : Dialog
     {
         public ImageGeneralDialogPage(object editor, bool full, IUrl current, UrlList docUrls, bool onlyUseWebSafeImages)
@@ -117,7 +116,6 @@ namespace TELTATRO.XmlEditorKit
 
         public int Modified { get; private set; }
 
-        // Topics and other XML content, snippets and master pages.
         public static Editor CreateEditor(IUrl url)
         {
             if (url.HasExtensionIn(FileExtensions.XhtmlFile + ";xml") || url.HasExtensionIn(CatapultSnippetFile.ExtensionList) || url.HasExtensionIn(CatapultMasterPageFile.ExtensionList))

@@ -18,7 +18,6 @@ namespace TELTATRO.XmlPageKit
         }
     }
 
-    // The content that flows through a frame of a page layout.
     public class XmlPageFlow : IPageFlow
     {
         public XmlPageFlow(XmlElement content)

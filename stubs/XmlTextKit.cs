@@ -89,7 +89,6 @@ namespace TELTATRO.XmlTextKit
         public BoxSelection BoxSelection { get; set; }
         public BoxLayout CurrentLayout { get; set; }
 
-        // One command per table style of the main window's project.
         public static List<Command> GetApplyTableStyleCommands(CatapultMdiEditor first, IResponder target, object selection, bool enabled)
         {
             var res = new List<Command>();
@@ -115,7 +114,6 @@ namespace TELTATRO.XmlTextKit
         }
     }
 
-    // Applies a table style to the XML editor in front.
     public class BoxViewController : IResponder
     {
         public bool OnCommand(CommandContext cc)
@@ -142,7 +140,6 @@ namespace TELTATRO.XmlTextKit
             return false;
         }
 
-        // The XML text panes are not part of this stand-in, so no pane is known here.
         public static IPaneView CreatePaneView(Pane pane)
         {
             return null;

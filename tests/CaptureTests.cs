@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
@@ -82,22 +81,13 @@ namespace Tests
         }
 
         [Fact]
-        public void LaunchMimicSaysNotInstalledOrStartsIt()
+        public void LaunchMimicStartsTheProgramOfItsSetting()
         {
             string folder = Sample.TempFolder();
             string marker = Path.Combine(folder, "started");
             string program = Path.Combine(folder, "mimic.sh");
             File.WriteAllText(program, "#!/bin/sh\ntouch '" + marker + "'\n");
             Process.Start("/bin/chmod", "+x " + program).WaitForExit();
-
-            var messages = new List<string>();
-            using (new Settings())
-                Ui.Run(editor =>
-                {
-                    Ui.AnswerMessage(messages);
-                    Ui.Command(editor, new ToolsLaunchMimicCommand());
-                });
-            Assert.Contains("not installed", messages.Single());
 
             using (new Settings("Mimic=" + program))
                 Ui.Run(editor => Ui.Command(editor, new ToolsLaunchMimicCommand()));

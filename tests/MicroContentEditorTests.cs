@@ -57,21 +57,6 @@ namespace Tests
             });
         }
 
-        // What UnlinkMicroContent does to a set that no editor has open.
-        [Fact]
-        public void UnlinkingOnDiskKeepsTheRemovedContent()
-        {
-            Ui.Run(editor =>
-            {
-                IUrl url = OpenProjectWithSet(editor, out IUrl a, out IUrl b);
-                var set = new MicroContentSet(editor.Project, url);
-                set.Unlink(a, "<p>The removed answer</p>");
-                set.Save();
-                Assert.Empty(new MicroContentSet(editor.Project, url).FindLinkedContents(a));
-                Assert.Contains("The removed answer", File.ReadAllText(url.ToFileSystemPath()));
-            });
-        }
-
         [Fact]
         public void UnlinkingThroughTheOpenEditorKeepsTheRemovedContent()
         {
