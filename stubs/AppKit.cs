@@ -1,7 +1,6 @@
 // Stands in for TELTATRO.AppKit: commands and their routing, editors, dialogs, panes, alerts and the application.
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -187,6 +186,11 @@ namespace TELTATRO.AppKit
                 Controls.Add(new TextBox { Name = "Content", Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Both, Dock = DockStyle.Fill, Text = File.ReadAllText(url.ToFileSystemPath()) });
         }
 
+        // Shows the part of the file that a url's fragment names.
+        public virtual void GoTo(string part)
+        {
+        }
+
         public void BringEditorToFront(bool activate)
         {
             BringToFront();
@@ -225,7 +229,7 @@ namespace TELTATRO.AppKit
             MinimizeBox = false;
             MaximizeBox = false;
             Size = new Size(480, 320);
-            var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, Height = 36 };
+            var buttons = new FlowLayoutPanel { Name = "Buttons", Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, Height = 36 };
             var cancel = new Button { Name = "Cancel", Text = "Cancel", DialogResult = DialogResult.Cancel };
             var ok = new Button { Name = "OK", Text = "OK", DialogResult = DialogResult.OK };
             buttons.Controls.Add(cancel);
@@ -254,7 +258,6 @@ namespace TELTATRO.AppKit
             return value == null || value.ToString() == "" ? defaultValue : new Url(value.ToString());
         }
 
-        // A labelled text field that the user fills; its name finds it again.
         protected TextBox AddField(string name, string label, string value = null)
         {
             var box = new TextBox { Name = name, Text = value ?? "", Width = 300 };
@@ -284,7 +287,6 @@ namespace TELTATRO.AppKit
         }
     }
 
-    // A dialog made of pages; each page is a dialog whose fields are shown on a tab.
     public class PropertiesDialog : Dialog
     {
         private readonly TabControl mTabs = new TabControl { Dock = DockStyle.Fill };
@@ -305,10 +307,18 @@ namespace TELTATRO.AppKit
             page.FormBorderStyle = FormBorderStyle.None;
             page.Dock = DockStyle.Fill;
             page.Visible = true;
+            page.Controls.RemoveByKey("Buttons");
             var tab = new TabPage(page.Text);
             tab.Controls.Add(page);
             mTabs.TabPages.Add(tab);
             mPages.Add(page);
+        }
+
+        // Under Mono a modal dialog disables every other form, its own pages among them.
+        protected override void OnShown(EventArgs e)
+        {
+            base.OnShown(e);
+            mPages.ForEach(p => p.Enabled = true);
         }
 
         protected internal override bool OnAccept()
@@ -338,7 +348,6 @@ namespace TELTATRO.AppKit
         }
     }
 
-    // Runs BackgroundJob on a worker thread while it shows progress; Cancel asks the job to stop.
     public class ThreadProgressDialog : Dialog
     {
         private readonly ProgressBar mProgress = new ProgressBar { Dock = DockStyle.Top };

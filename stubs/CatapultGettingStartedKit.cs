@@ -75,9 +75,9 @@ namespace TELTATRO.CatapultGettingStartedKit
         {
             name = name.Trim();
             if (name == "" || !Directory.Exists(parentFolder) || Directory.Exists(Path.Combine(parentFolder, name))
-                || sources.Any(s => !File.Exists(s) && !Directory.Exists(s)))
+                || (template != null && !template.DoesFileExist()) || AnyMissing(sources))
             {
-                new UserAlert().ReportWarning("Enter a new project name, an existing parent folder and existing source documents.");
+                new UserAlert().ReportWarning("Enter a new project name and an existing parent folder, template and source documents.");
                 return null;
             }
 
@@ -86,14 +86,19 @@ namespace TELTATRO.CatapultGettingStartedKit
             return projectFile;
         }
 
-        // The open project's file once the sources are copied into it; null with no project open.
+        // The open project's file once the sources are copied into it; null with no project open or a source missing.
         public static IUrl ImportIntoOpenProject(IEnumerable<string> sources, string importFolder)
         {
             CatapultProject project = ((CatapultMdiEditor)TELTATRO.AppKit.Application.Shared.PrimaryMdiEditor).Project;
-            if (project == null)
+            if (project == null || AnyMissing(sources))
                 return null;
             CopyInto(project, sources, importFolder);
             return FileSystem.Shared.CollectFiles(project.BaseUrl, "*." + CatapultProject.Extension)[0];
+        }
+
+        private static bool AnyMissing(IEnumerable<string> sources)
+        {
+            return sources.Any(s => !File.Exists(s) && !Directory.Exists(s));
         }
 
         private static void CopyInto(CatapultProject project, IEnumerable<string> sources, string importFolder)

@@ -34,6 +34,7 @@ namespace TELTATRO.CatapultMdiEditorApi
     public class FileAddFrameMakerImportDocumentCommand : Command { }
     public class FileAddHtmlImportDocumentCommand : Command { }
     public class TargetPublishCommand : Command { }
+    public class ViewPaneCommand : Command { }
     public class MicroContentLinkCommand : Command { }
     public class MicroContentNewPhraseCommand : Command { }
     public class MicroContentRemoveLinkedCommand : Command { }

@@ -68,6 +68,9 @@ namespace TELTATRO.CatapultMdiEditorKit
                 Item("Launch Capture", new ToolsLaunchCaptureCommand()),
                 Item("Manage Templates...", new ToolsManageTemplatesCommand()),
                 Item("Text Analysis", new ToolsTextAnalysisPaneCommand()));
+            AddMenu("View",
+                Item("Local Formatting", new ViewPaneCommand { DefaultArgument = "LocalFormatting" }),
+                Item("Concept Window", new ViewPaneCommand { DefaultArgument = "ConceptWindow" }));
             mMenu.Items.Add(Item("Table Style", new MenuTableStyleCommand(), NoItems()));
         }
 
@@ -142,7 +145,15 @@ namespace TELTATRO.CatapultMdiEditorKit
             foreach (ToolStripMenuItem item in menu.DropDownItems.OfType<ToolStripMenuItem>().Where(i => i.Tag is Command))
             {
                 var cc = new CommandContext((Command)item.Tag, MenuArgument((Command)item.Tag), true);
-                OnCommand(cc);
+                // Under Mono a handler whose body needs WPF can't be entered: its item is disabled.
+                try
+                {
+                    OnCommand(cc);
+                }
+                catch (Exception ex) when (ex is System.IO.FileNotFoundException || ex is TypeLoadException)
+                {
+                    cc.Enabled = false;
+                }
                 item.Enabled = cc.Enabled;
                 item.Checked = cc.Checked;
             }
@@ -171,6 +182,16 @@ namespace TELTATRO.CatapultMdiEditorKit
 
             if (cc.Command is FileAddFrameMakerImportDocumentCommand || cc.Command is FileAddHtmlImportDocumentCommand)
                 return OnAddImportDocumentCommand(cc);
+
+            // A pane's item installs the pane that it names, once.
+            if (cc.Command is ViewPaneCommand)
+            {
+                var name = (string)cc.Command.DefaultArgument;
+                cc.Checked = PaneDock.FindPane(name) != null;
+                if (!cc.InUpdate && !cc.Checked)
+                    LoadPaneView(PaneDock.InstallPane(new Pane { Name = name, Dock = DockStyle.Right }));
+                return true;
+            }
 
             if (cc.Command is TargetPublishCommand)
             {
@@ -227,7 +248,6 @@ namespace TELTATRO.CatapultMdiEditorKit
             return true;
         }
 
-        // Opens a project file as the current project, anything else through OpenConvertedUrl in an editor.
         public bool Open(IUrl url)
         {
             if (url.HasExtensionIn(CatapultProject.Extension))
@@ -242,15 +262,15 @@ namespace TELTATRO.CatapultMdiEditorKit
             return converted != null && OpenContainedEditor(converted, true) != null;
         }
 
-        // Changes to the project's files reach UpdateAlinkCacheIfOpen, unless file system events are disabled.
+        // Changes to the project's content reach UpdateAlinkCacheIfOpen, unless file system events are disabled then.
         private void WatchProjectFiles()
         {
             mWatcher?.Dispose();
             mWatcher = new System.IO.FileSystemWatcher(Project.BaseUrl.ToFileSystemPath()) { IncludeSubdirectories = true };
             System.IO.FileSystemEventHandler changed = (s, e) =>
             {
-                if (DisableFileSystemEvents == 0 && IsHandleCreated)
-                    BeginInvoke((Action)UpdateAlinkCacheIfOpen);
+                if (IsHandleCreated && Project.ContentFolder.IsPrefixOf(new Url(e.FullPath)))
+                    BeginInvoke((Action)(() => { if (DisableFileSystemEvents == 0) UpdateAlinkCacheIfOpen(); }));
             };
             mWatcher.Changed += changed;
             mWatcher.Created += changed;
@@ -258,10 +278,12 @@ namespace TELTATRO.CatapultMdiEditorKit
             mWatcher.EnableRaisingEvents = true;
         }
 
-        // An editor reports each file that it saved.
+        // An editor reports each file that it saved; the watcher's event for that write is passed over.
         public void FileSaved(IUrl url)
         {
+            DisableFileSystemEvents++;
             UpdateAlinkCacheIfOpen(url);
+            DisableFileSystemEvents--;
         }
 
         protected virtual void UpdateAlinkCacheIfOpen(IUrl file)
@@ -288,6 +310,8 @@ namespace TELTATRO.CatapultMdiEditorKit
                 editor.Show();
             }
 
+            if (!String.IsNullOrEmpty(url.PlainFragment))
+                editor.GoTo(url.PlainFragment);
             if (activate)
                 editor.BringEditorToFront(true);
             return editor;
@@ -300,6 +324,8 @@ namespace TELTATRO.CatapultMdiEditorKit
 
         protected virtual Editor NewContainedEditor(IUrl url)
         {
+            if (url.HasExtensionIn(CatapultProject.ExtensionOf(CatapultFileType.Skin)))
+                return new TELTATRO.CatapultSkinEditorKit.CatapultSkinEditor(Project);
             return XmlEditor.CreateEditor(url) ?? new Editor();
         }
 
@@ -450,7 +476,6 @@ namespace TELTATRO.CatapultMdiEditorKit
         }
     }
 
-    // The start page: the getting-started gallery and the home items, each a link with its image.
     public class StartPageView : FlowLayoutPanel, IPaneView
     {
         public StartPageView()

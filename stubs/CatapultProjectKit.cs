@@ -125,7 +125,6 @@ namespace TELTATRO.CatapultProjectKit
             return projectFile;
         }
 
-        // The project file in the folder or the nearest of its parents.
         public static IUrl LocateProjectUrl(IUrl folder)
         {
             for (var dir = new DirectoryInfo(folder.ToFolderPath()); dir != null; dir = dir.Parent)
@@ -137,9 +136,11 @@ namespace TELTATRO.CatapultProjectKit
             return null;
         }
 
-        // Where a file from outside the project goes: images under Content/Resources/Images/, the rest in Content/.
+        // A file in Content/ stays where it is; from outside, images go under Content/Resources/Images/, the rest in Content/.
         public static IUrl GetProjectFileForExternalSourceFile(IUrl baseUrl, IUrl source)
         {
+            if (baseUrl.AddFolder("Content").IsPrefixOf(source))
+                return source;
             string folder = source.HasExtensionIn(FileExtensions.Image) ? "Content/Resources/" + CatapultPictureFile.TypeFolder : "Content";
             return baseUrl.AddFolder(folder).AddFile(source.GetFileNameAndExtension());
         }
@@ -192,7 +193,6 @@ namespace TELTATRO.CatapultProjectKit
             return PropertyUrl("BrandingStylesheet");
         }
 
-        // A project property that holds a path relative to the project folder.
         private IUrl PropertyUrl(string name)
         {
             string path = mRoot.GetAttribute(name);
@@ -649,7 +649,6 @@ namespace TELTATRO.CatapultProjectKit
         public const string ExtensionList = Extension;
     }
 
-    // A node of a micro content set: an item or one of its phrases.
     public class MicroContentNode
     {
     }

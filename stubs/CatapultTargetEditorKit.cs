@@ -1,7 +1,6 @@
 // Stands in for TELTATRO.CatapultTargetEditorKit: the target editor, which opens at the part that the url's fragment names.
 using TELTATRO.AppKit;
 using TELTATRO.CatapultProjectKit;
-using TELTATRO.CoreKit;
 
 namespace TELTATRO.CatapultTargetEditorKit
 {
@@ -11,11 +10,9 @@ namespace TELTATRO.CatapultTargetEditorKit
         {
         }
 
-        public override void LoadUrl(IUrl url)
+        public override void GoTo(string part)
         {
-            base.LoadUrl(url);
-            if (!System.String.IsNullOrEmpty(url.PlainFragment))
-                Text += " - " + url.PlainFragment;
+            Text = FileUrl.GetFileNameAndExtension() + " - " + part;
         }
     }
 }

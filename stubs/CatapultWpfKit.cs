@@ -33,7 +33,6 @@ namespace TELTATRO.CatapultWpfKit
     {
     }
 
-    // The local formatting tool lists the stylesheets of the project.
     public class LocalFormattingPaneView : ListBox, IPaneView, IProjectTool
     {
         public void OpenTool(CatapultProject project)
@@ -44,7 +43,6 @@ namespace TELTATRO.CatapultWpfKit
         }
     }
 
-    // Counts the words and sentences of the text in the active editor.
     public class LexicalAnalysisPaneView : Panel, IPaneView
     {
         private readonly Label mResult = new Label { Name = "Result", Dock = DockStyle.Fill };
@@ -70,12 +68,13 @@ namespace TELTATRO.CatapultWpfKit
         }
     }
 
-    // One field for each meta tag that the project's meta tag sets name, holding the file's value; OK writes them back.
+    // One field for each meta tag that the project's meta tag sets name, holding the first file's value; OK writes the
+    // changed values into every file.
     public class MetaPropertiesDialogPage : Dialog
     {
         private readonly List<IUrl> mUrls;
         private readonly XmlElement mRoot;
-        private readonly List<string> mNames = new List<string>();
+        private readonly Dictionary<string, string> mShown = new Dictionary<string, string>();
 
         public MetaPropertiesDialogPage(CatapultProject project, IUrl url) : this(project, new[] { url }, null)
         {
@@ -102,10 +101,10 @@ namespace TELTATRO.CatapultWpfKit
                 foreach (XmlElement tag in doc.SelectNodes("//*[@Name]"))
                 {
                     string name = tag.GetAttribute("Name");
-                    if (mNames.Contains(name))
+                    if (mShown.ContainsKey(name))
                         continue;
-                    mNames.Add(name);
-                    AddField("meta_" + name, name, first == null ? "" : GetMeta(first, name));
+                    mShown[name] = first == null ? "" : GetMeta(first, name);
+                    AddField("meta_" + name, name, mShown[name]);
                 }
             }
         }
@@ -130,7 +129,7 @@ namespace TELTATRO.CatapultWpfKit
 
         private void SetMetas(XmlElement root)
         {
-            foreach (string name in mNames)
+            foreach (string name in mShown.Keys.Where(n => Field("meta_" + n) != mShown[n]))
             {
                 string value = Field("meta_" + name);
                 XmlElement meta = FindMeta(root, name);
@@ -170,7 +169,6 @@ namespace TELTATRO.CatapultWpfKit
         }
     }
 
-    // The meta tags of the document that an editor has open.
     public class MetaTagsDialogPage : MetaPropertiesDialogPage
     {
         public MetaTagsDialogPage(CatapultProject project, Editor editor, XmlDocument xmlDocument, IUrl url) : base(project, new[] { url }, xmlDocument.DocumentElement)
@@ -319,7 +317,6 @@ namespace TELTATRO.CatapultWpfKit
         }
     }
 
-    // The user enters a phrase and picks the set that gets it.
     public class MicroContentPhraseDialog : DialogWindow
     {
         public enum DialogMode
@@ -355,7 +352,6 @@ namespace TELTATRO.CatapultWpfKit
         public MicroContentModel MicroContentItem { get; private set; }
     }
 
-    // The user picks one of the items linked to a topic.
     public class MicroContentSelectDialog : DialogWindow
     {
         public MicroContentSelectDialog(Dictionary<MicroContentSet, MicroContentModel[]> linked)

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -44,9 +43,19 @@ namespace Tests
             Ui.Run(editor =>
             {
                 string parent = Sample.TempFolder();
-                IUrl template = Sample.Project("Template");
+                string template = Sample.Project("Template").ToFileSystemPath();
+                var messages = new List<string>();
+                // A template that isn't there is refused; nothing is made until the entry is corrected.
+                Ui.Answer<ProjectWizardDialog>(d => Ui.Field(d, "Template", template + "x"), null);
                 AnswerWizard("Fresh", parent);
-                Ui.Command(editor, new TELTATRO.CatapultMdiEditorApi.FileNewProjectCommand(), template.ToFileSystemPath());
+                Ui.AnswerMessage(messages);
+                Ui.Answer<ProjectWizardDialog>(d =>
+                {
+                    Assert.False(Directory.Exists(Path.Combine(parent, "Fresh")));
+                    Ui.Field(d, "Template", template);
+                });
+                Ui.Command(editor, new TELTATRO.CatapultMdiEditorApi.FileNewProjectCommand(), template);
+                Assert.Single(messages);
                 AssertOpen(editor, parent, "Fresh");
                 Assert.True(File.Exists(Path.Combine(parent, "Fresh", "Content", "Topic.htm")));
             });
@@ -98,11 +107,20 @@ namespace Tests
                 IUrl project = Sample.Project();
                 editor.Open(project);
                 string source = Path.Combine(Sample.TempFolder(), "topic.dita");
-                File.WriteAllText(source, "<topic/>");
+                IUrl copy = project.ToFolder().AddFile("Content/topic.dita");
+                var messages = new List<string>();
+                // A source that isn't there is refused; nothing is copied until the entry is corrected.
                 AnswerWizard("Unused", Sample.TempFolder(), source);
+                Ui.AnswerMessage(messages);
+                Ui.Answer<ProjectWizardDialog>(d =>
+                {
+                    Assert.False(copy.DoesDirectoryExist());
+                    File.WriteAllText(source, "<topic/>");
+                });
                 Ui.Command(editor, new FileImportProjectNewFromDitaCommand());
+                Assert.Single(messages);
                 Assert.Equal(project.ToFolder().ToString(), editor.Project.BaseUrl.ToString());
-                Assert.True(project.ToFolder().AddFile("Content/topic.dita").DoesFileExist());
+                Assert.True(copy.DoesFileExist());
             });
         }
 

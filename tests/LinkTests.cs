@@ -1,9 +1,7 @@
-using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
-using System.Linq;
 using System.Windows.Forms;
 using TELTATRO.CatapultContentExplorerKit;
 using TELTATRO.CatapultProjectUserInterfaceKit;
@@ -25,28 +23,28 @@ namespace Tests
             return new Url(path);
         }
 
+        // The picture dialog's pages take the typed file; an image already in the content stays where it is.
         [Fact]
-        public void AnOutsideImageIsCopiedIntoContent()
+        public void APickedImageIsCopiedIntoContentUnlessItIsThereOrMissing()
         {
             Ui.Run(editor =>
             {
                 editor.Open(Sample.Project());
-                IUrl res = editor.PickImage(null, OutsideImage(), null, null, null, true);
-                Assert.True(editor.Project.ContentFolder.IsPrefixOf(res));
-                Assert.Equal("outside.png", res.Name);
-                Assert.True(res.DoesFileExist());
-            });
-        }
+                string typed = OutsideImage().ToFileSystemPath();
+                Ui.Answer<TELTATRO.AppKit.PropertiesDialog>(d =>
+                {
+                    Assert.True(d.Controls.Find("src", true)[0].Enabled);
+                    Ui.Field(d, "src", typed);
+                });
+                IUrl res = editor.PickImage(null, null, new PropertyBag(), null, null, false);
+                Assert.Equal(editor.Project.ContentFolder.AddFile("Resources/Images/outside.png").ToString(), res.ToString());
 
-        [Fact]
-        public void AMissingOutsideImageIsNotFound()
-        {
-            Ui.Run(editor =>
-            {
-                editor.Open(Sample.Project());
+                IUrl moved = editor.Project.ContentFolder.AddFile("outside.png");
+                File.Move(res.ToFileSystemPath(), moved.ToFileSystemPath());
+                Assert.Equal(moved.ToString(), editor.PickImage(null, moved, null, null, null, true).ToString());
                 var messages = new List<string>();
                 Ui.AnswerMessage(messages);
-                Assert.Null(editor.PickImage(null, new Url(Path.Combine(Sample.TempFolder(), "gone.png")), null, null, null, true));
+                Assert.Null(editor.PickImage(null, res, null, null, null, true));
                 Assert.Contains("File not found", messages[0]);
             });
         }

@@ -25,18 +25,39 @@ namespace Tests
             });
         }
 
+        // Opening File > Import updates each of its items.
         [Fact]
-        public void TextAnalysisOpensOnePaneAndChecksItsItem()
+        public void TheImportMenuOpensAndOffersItsImports()
         {
             Ui.Run(editor =>
             {
-                Assert.False(Ui.Update(editor, new ToolsTextAnalysisPaneCommand()).Checked);
-                Ui.Command(editor, new ToolsTextAnalysisPaneCommand());
-                Ui.Command(editor, new ToolsTextAnalysisPaneCommand());
+                var file = (ToolStripMenuItem)editor.MainMenuStrip.Items[0];
+                file.ShowDropDown();
+                var import = file.DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Text == "Import");
+                import.ShowDropDown();
+                Assert.True(import.DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Text == "HTML (New)...").Enabled);
+            });
+        }
 
-                Assert.Single(editor.Controls.Find("TextAnalysis", false));
-                Assert.Equal(DockStyle.Right, editor.Controls["TextAnalysis"].Dock);
-                Assert.True(Ui.Update(editor, new ToolsTextAnalysisPaneCommand()).Checked);
+        [Fact]
+        public void EachPaneOpensOnceAndChecksItsItem()
+        {
+            Ui.Run(editor =>
+            {
+                editor.Open(Sample.Project());
+                File.WriteAllText(editor.Project.ContentFolder.AddFile("Styles.css").ToFileSystemPath(), "");
+                foreach (string name in new[] { "TextAnalysis", "LocalFormatting", "ConceptWindow" })
+                {
+                    var command = name == "TextAnalysis" ? new ToolsTextAnalysisPaneCommand() : (TELTATRO.AppKit.Command)new ViewPaneCommand { DefaultArgument = name };
+                    Assert.False(Ui.Update(editor, command).Checked);
+                    Ui.Command(editor, command);
+                    Ui.Command(editor, command);
+
+                    Assert.Single(editor.Controls.Find(name, false));
+                    Assert.Equal(DockStyle.Right, editor.Controls[name].Dock);
+                    Assert.True(Ui.Update(editor, command).Checked);
+                }
+                Assert.Equal(new[] { "Styles.css" }, ((ListBox)editor.Controls["LocalFormatting"]).Items.Cast<string>());
             });
         }
 

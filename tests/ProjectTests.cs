@@ -1,7 +1,7 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
 using TELTATRO.CommonInterfacesKit;
@@ -56,22 +56,26 @@ namespace Tests
                 Assert.Equal("Files Updated: 2\nLinks Updated: 3", messages.Last());
                 Assert.DoesNotContain("alt=", File.ReadAllText(a.ToFileSystemPath()));
                 Assert.DoesNotContain("title=", File.ReadAllText(b.ToFileSystemPath()));
+
+                Ui.AnswerMessage(messages);
+                editor.ApplyAltAndScreenTipToProject(Write(project, "Content/Resources/Images/unused.png", "png"), "Chart", "Sales chart");
+                Assert.Equal("There were no links that needed to be updated.", messages.Last());
             });
         }
 
         [Fact]
-        public void AnImageThatNothingUsesHasNoLinksToUpdate()
+        public void MetaTagsOfSeveralTopicsTakeOnlyTheChangedValues()
         {
             Ui.Run(editor =>
             {
                 IUrl project = Sample.Project();
-                IUrl unused = Write(project, "Content/Resources/Images/unused.png", "png");
+                Write(project, "Project/MetaTagSets/Tags.catmetatags", "<Tags><Tag Name=\"Author\" /><Tag Name=\"Description\" /></Tags>");
+                IUrl[] topics = new[] { "Ann", "Bob" }.Select(n => Write(project, "Content/" + n + ".htm", "<html><head><meta name=\"Author\" content=\"" + n + "\" /></head></html>")).ToArray();
                 editor.Open(project);
-                var messages = new List<string>();
-
-                Ui.AnswerMessage(messages, "OK", 1);
-                editor.ApplyAltAndScreenTipToProject(unused, "Chart", "Sales chart");
-                Assert.Equal(new[] { "There were no links that needed to be updated." }, messages);
+                Ui.Answer<TELTATRO.AppKit.Dialog>(d => Ui.Field(d, "meta_Description", "Sales"));
+                ((TELTATRO.AppKit.Dialog)editor.GetMetaPropertiesDialog(topics)).Run(editor);
+                foreach (IUrl topic in topics)
+                    Assert.Contains("\"" + topic.GetFileName() + "\" /><meta name=\"Description\" content=\"Sales\"", File.ReadAllText(topic.ToFileSystemPath()));
             });
         }
 
@@ -98,6 +102,20 @@ namespace Tests
                 defined.Clear();
                 editor.CollectAlinkConcepts(defined);
                 Assert.Equal(new[] { "Charts", "Forecasts", "Sales" }, defined.Cast<string>().OrderBy(c => c));
+
+                // With the Concept Window open, a topic changed on disk, or saved by its editor, is computed again too.
+                Ui.Command(editor, new TELTATRO.CatapultMdiEditorApi.ViewPaneCommand { DefaultArgument = "ConceptWindow" });
+                Write(project, "Content/Sub/B.htm", Html("<span data-concepts=\"Disk\" />"));
+                for (int i = 0; i < 50 && !defined.Contains("Disk"); i++)
+                {
+                    Thread.Sleep(100);
+                    Application.DoEvents();
+                    editor.CollectAlinkConcepts(defined);
+                }
+                Write(project, "Content/Sub/B.htm", Html("<span data-concepts=\"Saved\" />"));
+                editor.FileSaved(b);
+                editor.CollectAlinkConcepts(defined);
+                Assert.True(defined.Contains("Disk") && defined.Contains("Saved"));
             });
         }
 

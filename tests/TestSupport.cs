@@ -71,13 +71,13 @@ namespace Tests
             return cc;
         }
 
-        // The next modal form of type T is answered: fill sets its fields, then its button named button (if any) is clicked.
+        // The next modal form of type T that takes input is answered: fill sets its fields, then its button named button (if any) is clicked.
         public static void Answer<T>(Action<T> fill = null, string button = "OK") where T : Form
         {
             EventHandler handler = null;
             handler = (s, e) =>
             {
-                T form = System.Windows.Forms.Application.OpenForms.OfType<T>().LastOrDefault(f => f.Visible && f.Modal);
+                T form = System.Windows.Forms.Application.OpenForms.OfType<T>().LastOrDefault(f => f.Visible && f.Modal && f.Enabled);
                 if (form == null)
                     return;
                 System.Windows.Forms.Application.Idle -= handler;
