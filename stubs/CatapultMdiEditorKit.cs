@@ -22,6 +22,7 @@ namespace TELTATRO.CatapultMdiEditorKit
     {
         private readonly MenuStrip mMenu = new MenuStrip { Name = "MainMenu" };
         private System.IO.FileSystemWatcher mWatcher;
+        private bool mChangePending;
 
         public CatapultMdiEditor()
         {
@@ -262,15 +263,18 @@ namespace TELTATRO.CatapultMdiEditorKit
             return converted != null && OpenContainedEditor(converted, true) != null;
         }
 
-        // Changes to the project's content reach UpdateAlinkCacheIfOpen, unless file system events are disabled then.
+        // Changes to the project's content reach UpdateAlinkCacheIfOpen, once for those before it ends, unless disabled then.
         private void WatchProjectFiles()
         {
             mWatcher?.Dispose();
             mWatcher = new System.IO.FileSystemWatcher(Project.BaseUrl.ToFileSystemPath()) { IncludeSubdirectories = true };
             System.IO.FileSystemEventHandler changed = (s, e) =>
             {
-                if (IsHandleCreated && Project.ContentFolder.IsPrefixOf(new Url(e.FullPath)))
-                    BeginInvoke((Action)(() => { if (DisableFileSystemEvents == 0) UpdateAlinkCacheIfOpen(); }));
+                if (IsHandleCreated && !mChangePending && Project.ContentFolder.IsPrefixOf(new Url(e.FullPath)))
+                {
+                    mChangePending = true;
+                    BeginInvoke((Action)(() => { if (DisableFileSystemEvents == 0) UpdateAlinkCacheIfOpen(); mChangePending = false; }));
+                }
             };
             mWatcher.Changed += changed;
             mWatcher.Created += changed;

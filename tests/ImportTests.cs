@@ -45,7 +45,6 @@ namespace Tests
                 string parent = Sample.TempFolder();
                 string template = Sample.Project("Template").ToFileSystemPath();
                 var messages = new List<string>();
-                // A template that isn't there is refused; nothing is made until the entry is corrected.
                 Ui.Answer<ProjectWizardDialog>(d => Ui.Field(d, "Template", template + "x"), null);
                 AnswerWizard("Fresh", parent);
                 Ui.AnswerMessage(messages);
@@ -109,7 +108,6 @@ namespace Tests
                 string source = Path.Combine(Sample.TempFolder(), "topic.dita");
                 IUrl copy = project.ToFolder().AddFile("Content/topic.dita");
                 var messages = new List<string>();
-                // A source that isn't there is refused; nothing is copied until the entry is corrected.
                 AnswerWizard("Unused", Sample.TempFolder(), source);
                 Ui.AnswerMessage(messages);
                 Ui.Answer<ProjectWizardDialog>(d =>
