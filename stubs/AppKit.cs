@@ -289,7 +289,7 @@ namespace TELTATRO.AppKit
 
     public class PropertiesDialog : Dialog
     {
-        private readonly TabControl mTabs = new TabControl { Dock = DockStyle.Fill };
+        private readonly TabControl mTabs = new TabControl { Dock = DockStyle.Fill, Size = new Size(460, 230) };
         private readonly List<Dialog> mPages = new List<Dialog>();
 
         public PropertiesDialog()
