@@ -647,7 +647,7 @@ namespace CatapultMdiFullDependencyKit {
             // found, not another view of it.
             edithtml.OpenAs = "edithtml";
 
-            this.OpenContainedEditor(file, true);
+            this.OpenContainedEditor(edithtml, true);
             Editor editor = this.FindContainedEditorWithOpenAsCheck(edithtml);
             if (editor == null)
                 return null;
@@ -1920,13 +1920,13 @@ namespace CatapultMdiFullDependencyKit {
 
                 if (removeLinkedMicroContent)
                 {
-                    // A set with no open editor is changed and saved on disk directly, and save
-                    // failures are ignored. An open set is changed through its editor's command so
+                    // A set with no open editor is changed and saved on disk directly, and a failed
+                    // save fails the unlink. An open set is changed through its editor's command so
                     // the editor's copy stays current.
                     if (microContentEditor == null)
                     {
                         microContentSet.RemoveLinked(unlinkFrom);
-                        try { microContentSet.Save(); } catch { }
+                        try { microContentSet.Save(); } catch { return false; }
                     }
                     else
                     {
@@ -1943,7 +1943,7 @@ namespace CatapultMdiFullDependencyKit {
                     if (microContentEditor == null)
                     {
                         microContentSet.Unlink(unlinkFrom, removedElement);
-                        try { microContentSet.Save(); } catch { }
+                        try { microContentSet.Save(); } catch { return false; }
                     }
                     else
                     {

@@ -86,6 +86,7 @@ namespace Tests
             {
                 editor.Open(Sample.Project());
                 IUrl topic = editor.Project.ContentFolder.AddFile("Topic.htm");
+                editor.OpenContainedEditor(new Url(topic.ToString()) { OpenAs = "text" }, false);
                 Ui.Answer<BookmarkDialog>(d => Ui.Field(d, "NewName", "fresh"));
                 Assert.Equal("fresh", editor.PickBookmark(topic, null, editor));
                 Assert.Contains("name=\"fresh\"", File.ReadAllText(topic.ToFileSystemPath()));
