@@ -499,7 +499,7 @@ namespace CatapultMdiFullDependencyKit {
             {
                 if (url.HasExtensionIn(CatapultMicroContentFile.ExtensionList))
                 {
-                    return (Editor)new MicroContentEditor();
+                    return new MicroContentEditor();
                 }
             }
 
@@ -654,9 +654,8 @@ namespace CatapultMdiFullDependencyKit {
 
             string res = null;
 
-            if (editor != null && editor is XmlEditor)
+            if (editor is XmlEditor xmleditor)
             {
-                XmlEditor xmleditor = (XmlEditor)editor;
                 res = xmleditor.TrySelectOrCreateBookmark(refw);
                 // The file is saved only when a bookmark was returned and the editor has unsaved
                 // changes, so picking an existing bookmark in an unmodified file writes nothing.
@@ -711,11 +710,7 @@ namespace CatapultMdiFullDependencyKit {
 
             // The add-file dialog is opened with the help-topic type preselected and its type
             // drop-down disabled.
-            IUrl res = this.RunAddFileDialog(CatapultFileType.HelpTopic, true, current, false);
-            if (res == null)
-                return null;
-
-            return res;
+            return this.RunAddFileDialog(CatapultFileType.HelpTopic, true, current, false);
         }
 
         public IUrl PickChmFileLink(IUrl current, string enteredTopic, object refw, bool checkTopicLink, ref IUrl target, ref string fragment)
@@ -1018,8 +1013,8 @@ namespace CatapultMdiFullDependencyKit {
                 // the general page alone serves as the dialog.
                 if (props != null)
                 {
-                    dlg = new PropertiesDialog();
-                    PropertiesDialog dlgNew = (PropertiesDialog)dlg;
+                    PropertiesDialog dlgNew = new PropertiesDialog();
+                    dlg = dlgNew;
                     dlgNew.RunOperationOnAccept = false;
                     dlgNew.RememberLastTab = false;
 
@@ -1032,13 +1027,12 @@ namespace CatapultMdiFullDependencyKit {
                         dlgNew.HelpSystemCSHID = "Edit_Picture_Dialog";
                     }
 
-                    if (refw is BoxView)
+                    if (refw is BoxView boxView)
                     {
-                        BoxView bxView = refw as BoxView;
-                        var box = bxView.BoxSelection?.SingleNodeBox;
+                        var box = boxView.BoxSelection?.SingleNodeBox;
                         if (box?.SourceElement != null)
                         {
-                            dlgNew.CssVariableProvider = bxView.CurrentLayout?.Stylesheet?.GetStyle(box.SourceElement);
+                            dlgNew.CssVariableProvider = boxView.CurrentLayout?.Stylesheet?.GetStyle(box.SourceElement);
                         }
                     }
 
@@ -1332,7 +1326,7 @@ namespace CatapultMdiFullDependencyKit {
             return new CopyToProjectController(this, Project) { CanCreateMapping = true }.CopyToProjectContent(res, projectUrl, refw);
         }
 
-        public void CollectAlinkConcepts(System.Windows.Forms.AutoCompleteStringCollection coll)
+        public void CollectAlinkConcepts(AutoCompleteStringCollection coll)
         {
             if (this.Project == null)
                 return;
@@ -1394,7 +1388,7 @@ namespace CatapultMdiFullDependencyKit {
             new ComputeGlobalConceptSetFileProgressDialog() { Computer = computer, ChangedFile = changedFile }.Run(this);
         }
 
-        public void ApplyAltAndScreenTipToProject(TELTATRO.CoreKit.IUrl sourceMedia, string altText, string screenTip)
+        public void ApplyAltAndScreenTipToProject(IUrl sourceMedia, string altText, string screenTip)
         {
             if (this.Project == null)
                 return;
@@ -1421,7 +1415,7 @@ namespace CatapultMdiFullDependencyKit {
             UrlList urlList = new UrlList();
             List<MemoryStream> list;
 
-            Dictionary<string, List<int>> fileElementMap = new Dictionary<String, List<Int32>>();
+            Dictionary<string, List<int>> fileElementMap = new Dictionary<string, List<int>>();
 
             foreach (System.Data.DataRow row in tables.Rows)
             {
@@ -1620,7 +1614,7 @@ namespace CatapultMdiFullDependencyKit {
                     }
                     else
                     {
-                        xmlDoc = new System.Xml.XmlDocument();
+                        xmlDoc = new XmlDocument();
                         XmlDocumentWrapper.Load(xmlDoc, url);
                     }
 
@@ -2789,9 +2783,8 @@ namespace CatapultMdiFullDependencyKit {
 
         protected Pane InstallTextAnalysisPaneView(IPaneDock podDock)
         {
-            string name = "TextAnalysis";
             var pane = new Pane();
-            pane.Name = name;
+            pane.Name = "TextAnalysis";
             pane.PaneStyle = PaneStyle.DockingWindow;
             pane.PaneState = PaneState.DockPinned;
             pane.Dock = DockStyle.Right;
