@@ -780,19 +780,19 @@ namespace CatapultMdiFullDependencyKit {
                 // ignored here.
                 if (pb.Contains("FileDrop"))
                 {
-                    string[] FileDropList = pb.GetData("FileDrop") as string[];
-                    if (FileDropList != null)
+                    string[] fileDropList = pb.GetData("FileDrop") as string[];
+                    if (fileDropList != null)
                     {
-                        if (FileDropList.Length == 1)
+                        if (fileDropList.Length == 1)
                         {
-                            IUrl Url = new Url(FileDropList[0]);
-                            if (Url.IsLocalFile && Url.HasExtensionIn(FileExtensions.Image))
+                            IUrl url = new Url(fileDropList[0]);
+                            if (url.IsLocalFile && url.HasExtensionIn(FileExtensions.Image))
                             {
                                 try
                                 {
                                     // A file that fails to decode falls through to the bitmap
                                     // formats below.
-                                    image = new Bitmap(Url.ToFileSystemPath());
+                                    image = new Bitmap(url.ToFileSystemPath());
                                 }
                                 catch
                                 {
@@ -1131,10 +1131,10 @@ namespace CatapultMdiFullDependencyKit {
                 // recorded as added media and marked as new content.
                 if (!res.IsZipFile)
                 {
-                    CopyToPackageController copyController1 = new CopyToPackageController(this, ed.RootFileArchive);
+                    CopyToPackageController packageController = new CopyToPackageController(this, ed.RootFileArchive);
                     if (ed.RootFileArchive.SourceUrl.HasExtensionIn(FileExtensions.ReviewPackage))
                     {
-                        IUrl copyUrl = copyController1.CopySourceToPackage(res, ed.RootFileArchive.SourceUrl, refw);
+                        IUrl copyUrl = packageController.CopySourceToPackage(res, ed.RootFileArchive.SourceUrl, refw);
                         if (props != null)
                         {
                             props.SetProperty(new DialogPropertyPath("attribute", "mcNewContent"), 1);
@@ -1143,7 +1143,7 @@ namespace CatapultMdiFullDependencyKit {
                         return copyUrl;
                     }
 
-                    return copyController1.CopySourceToLocal(res, refw);
+                    return packageController.CopySourceToLocal(res, refw);
                 }
                 else
                 {
@@ -1288,10 +1288,10 @@ namespace CatapultMdiFullDependencyKit {
             {
                 if (!res.IsZipFile)
                 {
-                    CopyToPackageController copyController1 = new CopyToPackageController(this, ed.RootFileArchive);
+                    CopyToPackageController packageController = new CopyToPackageController(this, ed.RootFileArchive);
                     if (ed.RootFileArchive.SourceUrl.HasExtensionIn(FileExtensions.ReviewPackage))
                     {
-                        IUrl copyUrl = copyController1.CopySourceToPackage(res, ed.RootFileArchive.SourceUrl, refw);
+                        IUrl copyUrl = packageController.CopySourceToPackage(res, ed.RootFileArchive.SourceUrl, refw);
                         if (dlg != null)
                         {
                             dlg.PropertyBag.SetProperty(new DialogPropertyPath("attribute", "mcNewContent"), 1);
@@ -1303,7 +1303,7 @@ namespace CatapultMdiFullDependencyKit {
                         return copyUrl;
                     }
 
-                    return copyController1.CopySourceToLocal(res, refw);
+                    return packageController.CopySourceToLocal(res, refw);
                 }
                 else
                 {
@@ -1419,24 +1419,24 @@ namespace CatapultMdiFullDependencyKit {
 
             foreach (System.Data.DataRow row in tables.Rows)
             {
-                string Path = row["Path"] as string;
-                int Element = (int)row["Element"];
-                if (!String.IsNullOrEmpty(Path))
+                string path = row["Path"] as string;
+                int element = (int)row["Element"];
+                if (!String.IsNullOrEmpty(path))
                 {
-                    Url url = new Url(this.Project.BaseUrl, Path);
+                    Url url = new Url(this.Project.BaseUrl, path);
                     urlList.AddUnique(url);
 
-                    List<int> list2 = null;
+                    List<int> elements;
                     // Rows are grouped by file system path, so one file is loaded and rewritten
                     // once. For example, three rows for a.htm with elements 4, 9 and 12 give a
                     // single entry a.htm → [4, 9, 12].
-                    if (!fileElementMap.TryGetValue(url.ToFileSystemPath(), out list2))
+                    if (!fileElementMap.TryGetValue(url.ToFileSystemPath(), out elements))
                     {
-                        list2 = new List<int>();
-                        fileElementMap.Add(url.ToFileSystemPath(), list2);
+                        elements = new List<int>();
+                        fileElementMap.Add(url.ToFileSystemPath(), elements);
                     }
 
-                    list2.Add(Element);
+                    elements.Add(element);
                 }
             }
 
@@ -1451,7 +1451,7 @@ namespace CatapultMdiFullDependencyKit {
                 dlg.Text = LocalizedStrings.Get(27, "Applying Alt Text and Screen Tips...");
                 dlg.StartArgument = argument;
                 dlg.BackgroundJob += dlg_BackgroundJob;
-                System.Windows.Forms.DialogResult result1 = dlg.Run(this);
+                DialogResult jobResult = dlg.Run(this);
 
                 // The background job replaces StartArgument with its own UrlList of files it
                 // actually rewrote. The list built from the link table above is discarded, so only
@@ -1463,7 +1463,7 @@ namespace CatapultMdiFullDependencyKit {
 
                 // When the progress dialog is cancelled, the streams produced so far are disposed
                 // here and nothing is written.
-                if (result1 != DialogResult.OK)
+                if (jobResult != DialogResult.OK)
                 {
                     if (list != null)
                     {
@@ -1531,11 +1531,11 @@ namespace CatapultMdiFullDependencyKit {
                 return;
 
             XmlNodeWrapper node = null;
-            XmlDocument document1 = new XmlDocument();
+            XmlDocument document = new XmlDocument();
             try
             {
-                XmlDocumentWrapper.Load(document1, propsFile);
-                node = new XmlNodeWrapper(new XmlNodeWrapper(document1.DocumentElement).LookupDecendants("OriginalImage")[0]);
+                XmlDocumentWrapper.Load(document, propsFile);
+                node = new XmlNodeWrapper(new XmlNodeWrapper(document.DocumentElement).LookupDecendants("OriginalImage")[0]);
             }
             catch (Exception ex)
             {
@@ -1573,9 +1573,9 @@ namespace CatapultMdiFullDependencyKit {
             // Both lists belong to the caller and are extended in place, keeping index i of each
             // aligned.
             selectedUrls.Add(item);
-            MemoryStream ms1 = new MemoryStream();
-            XmlDocumentWrapper.SaveAsXhtml(document1, ms1);
-            fileStreams.Add(ms1);
+            MemoryStream ms = new MemoryStream();
+            XmlDocumentWrapper.SaveAsXhtml(document, ms);
+            fileStreams.Add(ms);
         }
 
         private void dlg_BackgroundJob(object sender, EventArgs e)
@@ -2076,7 +2076,7 @@ namespace CatapultMdiFullDependencyKit {
             TELTATRO.HtmlConversionKit.HtmlConverter converter = new TELTATRO.HtmlConversionKit.HtmlConverter();
             converter.RootEditor = RootEditor;
             converter.PreviewMode = true;
-            System.Exception ex = null;
+            Exception error = null;
             using (ThreadProgressDialog dlg = new ThreadProgressDialog())
             {
                 dlg.InitLocalizedStrings();
@@ -2089,9 +2089,9 @@ namespace CatapultMdiFullDependencyKit {
                         // reported on the UI thread after the dialog closes.
                         converter.Convert(res);
                     }
-                    catch (Exception ex1)
+                    catch (Exception ex)
                     {
-                        ex = ex1;
+                        error = ex;
                     }
                 };
                 if (dlg.Run(this) != DialogResult.OK)
@@ -2104,9 +2104,9 @@ namespace CatapultMdiFullDependencyKit {
                 UA.ReportException(converter.ExecContext.LastExceptionString);
                 return null;
             }
-            else if (ex != null)
+            else if (error != null)
             {
-                UA.ReportException(ex.Message);
+                UA.ReportException(error.Message);
                 return null;
             }
 
@@ -2781,14 +2781,14 @@ namespace CatapultMdiFullDependencyKit {
             return true;
         }
 
-        protected Pane InstallTextAnalysisPaneView(IPaneDock podDock)
+        protected Pane InstallTextAnalysisPaneView(IPaneDock paneDock)
         {
             var pane = new Pane();
             pane.Name = "TextAnalysis";
             pane.PaneStyle = PaneStyle.DockingWindow;
             pane.PaneState = PaneState.DockPinned;
             pane.Dock = DockStyle.Right;
-            return podDock.InstallPane(pane);
+            return paneDock.InstallPane(pane);
         }
 
         protected IPaneView NewTextAnalysisView(Pane pane)
