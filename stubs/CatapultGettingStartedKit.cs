@@ -89,7 +89,7 @@ namespace TELTATRO.CatapultGettingStartedKit
         // The open project's file once the sources are copied into it; null with no project open or a source missing.
         public static IUrl ImportIntoOpenProject(IEnumerable<string> sources, string importFolder)
         {
-            CatapultProject project = ((CatapultMdiEditor)TELTATRO.AppKit.Application.Shared.PrimaryMdiEditor).Project;
+            CatapultProject project = ((CatapultMdiEditor)Application.Shared.PrimaryMdiEditor).Project;
             if (project == null || AnyMissing(sources))
                 return null;
             CopyInto(project, sources, importFolder);
@@ -148,7 +148,7 @@ namespace TELTATRO.CatapultGettingStartedKit
             IUrl projectFile = (mFromNew ? null : ProjectWizardDialog.ImportIntoOpenProject(sources, ImportFolder)) ?? ProjectWizardDialog.CreateProject(ParentFolder, ProjectName ?? "", null, sources, ImportFolder);
             if (projectFile == null)
                 return false;
-            ((CatapultMdiEditor)TELTATRO.AppKit.Application.Shared.PrimaryMdiEditor).Open(projectFile);
+            ((CatapultMdiEditor)Application.Shared.PrimaryMdiEditor).Open(projectFile);
             return true;
         }
     }
@@ -172,7 +172,7 @@ namespace TELTATRO.CatapultGettingStartedKit
             Template = template == "" ? null : new Url(template);
             if (!base.OnAccept())
                 return false;
-            ((CatapultMdiEditor)TELTATRO.AppKit.Application.Shared.PrimaryMdiEditor).Open(NewProjectFileUrl);
+            ((CatapultMdiEditor)Application.Shared.PrimaryMdiEditor).Open(NewProjectFileUrl);
             return true;
         }
     }

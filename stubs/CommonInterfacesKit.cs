@@ -102,8 +102,7 @@ namespace TELTATRO.CommonInterfacesKit
 
         public OfficeProgramWrapper(string program, bool disabled)
         {
-            string path = Registry.Shared.GetString(program);
-            mInstalled = disabled || (!System.String.IsNullOrEmpty(path) && System.IO.File.Exists(path));
+            mInstalled = disabled || CaptureControllerKit.OutsideProgram.IsInstalled(program);
         }
 
         public bool IsMinimumVersionInstalled { get { return mInstalled; } }

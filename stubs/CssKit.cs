@@ -14,17 +14,15 @@ namespace TELTATRO.CssKit
     {
     }
 
-    // The stylesheet files that style a layout for a medium ("print", "screen").
+    // The stylesheet of a layout for a medium ("print", "screen").
     public class CssStylesheet
     {
-        public CssStylesheet(string medium, params IUrl[] files)
+        public CssStylesheet(string medium)
         {
             Medium = medium;
-            Files = files;
         }
 
         public string Medium { get; private set; }
-        public IUrl[] Files { get; private set; }
 
         public CssStyle GetStyle(XmlElement element)
         {

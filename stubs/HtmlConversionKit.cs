@@ -59,8 +59,7 @@ namespace TELTATRO.HtmlConversionKit
         {
             foreach (Url url in urls)
             {
-                string text;
-                if (mConverted.TryGetValue(url.ToString(), out text))
+                if (mConverted.TryGetValue(url.ToString(), out string text))
                     File.WriteAllText(url.ToFileSystemPath(), text, new UTF8Encoding(false));
             }
         }

@@ -8,10 +8,9 @@ namespace TELTATRO.ImageViewerKit
 {
     public class ImageManager
     {
-        private static readonly ImageManager mInstance = new ImageManager();
         private readonly UrlList mRecent = new UrlList();
 
-        public static ImageManager Instance { get { return mInstance; } }
+        public static ImageManager Instance { get; } = new ImageManager();
 
         public void AddToRecent(Url url)
         {

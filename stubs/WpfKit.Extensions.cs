@@ -20,7 +20,7 @@ namespace TELTATRO.WpfKit.Extensions
         // The main window is a Windows Forms form, so it owns the WPF window through its handle.
         public static void SetOwner(this Window window)
         {
-            new WindowInteropHelper(window).Owner = ((System.Windows.Forms.Form)TELTATRO.AppKit.Application.Shared.PrimaryMdiEditor).Handle;
+            new WindowInteropHelper(window).Owner = AppKit.Application.Shared.PrimaryMdiEditor.Handle;
             window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
         }
 

@@ -118,9 +118,7 @@ namespace TELTATRO.XmlEditorKit
 
         public static Editor CreateEditor(IUrl url)
         {
-            if (url.HasExtensionIn(FileExtensions.XhtmlFile + ";xml") || url.HasExtensionIn(CatapultSnippetFile.ExtensionList) || url.HasExtensionIn(CatapultMasterPageFile.ExtensionList))
-                return new XmlEditor();
-            return null;
+            return url.HasExtensionIn(FileExtensions.XhtmlFile + ";xml") || url.HasExtensionIn(CatapultSnippetFile.ExtensionList) || url.HasExtensionIn(CatapultMasterPageFile.ExtensionList) ? new XmlEditor() : null;
         }
 
         public static void Startup(AppExecContext context)

@@ -61,7 +61,7 @@ namespace TELTATRO.XmlTextKit
         public bool ResolveVariablesToTheirNames { get; set; }
     }
 
-    // Lays a page flow's content out as one box per element, styled by the given stylesheets for the medium.
+    // Lays a page flow's content out as one box per element.
     public class PageFlowRenderer
     {
         private readonly XmlPageFlow mFlow;
@@ -69,7 +69,7 @@ namespace TELTATRO.XmlTextKit
         public PageFlowRenderer(XmlPageFlow flow, object editor, IUrl masterPageUrl, IUrl brandingUrl, object a, object b, string medium, BoxDocument.Mode mode)
         {
             mFlow = flow;
-            BoxLayout = new BoxLayout(new BoxDocument(), new CssStylesheet(medium, masterPageUrl, brandingUrl));
+            BoxLayout = new BoxLayout(new BoxDocument(), new CssStylesheet(medium));
         }
 
         public BoxLayout BoxLayout { get; private set; }
@@ -89,12 +89,12 @@ namespace TELTATRO.XmlTextKit
         public BoxSelection BoxSelection { get; set; }
         public BoxLayout CurrentLayout { get; set; }
 
-        public static List<Command> GetApplyTableStyleCommands(CatapultMdiEditor first, IResponder target, object selection, bool enabled)
+        public static List<Command> GetApplyTableStyleCommands(CatapultMdiEditor editor, IResponder target, object selection, bool enabled)
         {
             var res = new List<Command>();
-            if (first.Project != null)
+            if (editor.Project != null)
             {
-                foreach (Url style in first.Project.CollectContentFiles(first.Project.ContentFolder, XmlTableStyle.Extension))
+                foreach (Url style in editor.Project.CollectContentFiles(editor.Project.ContentFolder, XmlTableStyle.Extension))
                     res.Add(new ApplyTableStyleCommand(style));
             }
             return res;
