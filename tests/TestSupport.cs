@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -7,6 +8,7 @@ using CatapultMdiFullDependencyKit;
 using TELTATRO.AppKit;
 using TELTATRO.CatapultProjectKit;
 using TELTATRO.CoreKit;
+using Application = System.Windows.Forms.Application;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -15,13 +17,13 @@ namespace Tests
     // Starts the main window as Program does, on a thread of its own, and answers its dialogs.
     public static class Ui
     {
-        private static readonly System.Collections.Generic.List<EventHandler> mHandlers = new System.Collections.Generic.List<EventHandler>();
+        private static readonly List<EventHandler> mHandlers = new List<EventHandler>();
 
         // Answers wait for the application's idle time; those a test left unused are dropped when it ends.
         public static void OnIdle(EventHandler handler)
         {
             mHandlers.Add(handler);
-            System.Windows.Forms.Application.Idle += handler;
+            Application.Idle += handler;
         }
 
         public static void Run(Action<CatapultFullDependencyMdiEditor> test)
@@ -34,7 +36,7 @@ namespace Tests
                 {
                     editor.Init();
                     editor.Show();
-                    System.Windows.Forms.Application.DoEvents();
+                    Application.DoEvents();
                     test(editor);
                 }
                 catch (Exception ex)
@@ -43,7 +45,7 @@ namespace Tests
                 }
                 finally
                 {
-                    mHandlers.ForEach(h => System.Windows.Forms.Application.Idle -= h);
+                    mHandlers.ForEach(h => Application.Idle -= h);
                     mHandlers.Clear();
                     editor.Dispose();
                 }
@@ -77,10 +79,10 @@ namespace Tests
             EventHandler handler = null;
             handler = (s, e) =>
             {
-                T form = System.Windows.Forms.Application.OpenForms.OfType<T>().LastOrDefault(f => f.Visible && f.Modal && f.Enabled);
+                T form = Application.OpenForms.OfType<T>().LastOrDefault(f => f.Visible && f.Modal && f.Enabled);
                 if (form == null)
                     return;
-                System.Windows.Forms.Application.Idle -= handler;
+                Application.Idle -= handler;
                 fill?.Invoke(form);
                 if (button != null)
                     ((Button)form.Controls.Find(button, true)[0]).PerformClick();
@@ -89,17 +91,17 @@ namespace Tests
         }
 
         // The next count message boxes (forms with a "Message" label): their texts go to messages, each is answered with button.
-        public static void AnswerMessage(System.Collections.Generic.List<string> messages, string button = "OK", int count = 1)
+        public static void AnswerMessage(List<string> messages, string button = "OK", int count = 1)
         {
             EventHandler handler = null;
             handler = (s, e) =>
             {
-                Form box = System.Windows.Forms.Application.OpenForms.OfType<Form>().LastOrDefault(f => f.Visible && f.Modal && f.Controls["Message"] != null);
+                Form box = Application.OpenForms.OfType<Form>().LastOrDefault(f => f.Visible && f.Modal && f.Controls["Message"] != null);
                 if (box == null)
                     return;
                 messages.Add(box.Controls["Message"].Text);
                 if (--count == 0)
-                    System.Windows.Forms.Application.Idle -= handler;
+                    Application.Idle -= handler;
                 ((Button)box.Controls.Find(button, true)[0]).PerformClick();
             };
             OnIdle(handler);
