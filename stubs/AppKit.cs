@@ -65,8 +65,7 @@ namespace TELTATRO.AppKit
     {
         public static bool TryInvoke(IResponder first, IResponder target, Command command, object argument = null)
         {
-            bool aborted;
-            return TryInvoke(first, target, command, argument, out aborted);
+            return TryInvoke(first, target, command, argument, out _);
         }
 
         public static bool TryInvoke(IResponder first, IResponder target, Command command, object argument, out bool aborted)
@@ -95,9 +94,7 @@ namespace TELTATRO.AppKit
 
     public class Application
     {
-        private static readonly Application mShared = new Application();
-
-        public static Application Shared { get { return mShared; } }
+        public static Application Shared { get; } = new Application();
 
         public MdiEditor PrimaryMdiEditor { get; set; }
 
@@ -167,10 +164,6 @@ namespace TELTATRO.AppKit
     // The base editor shows the file that it opened: its title is the file name, its text in a read-only box.
     public class Editor : Form
     {
-        public Editor()
-        {
-        }
-
         public IUrl FileUrl { get; private set; }
         public string OpenAs { get; set; }
         public FileArchive RootFileArchive { get; private set; }
@@ -295,7 +288,6 @@ namespace TELTATRO.AppKit
         public PropertiesDialog()
         {
             FieldsPanel.Controls.Add(mTabs);
-            FieldsPanel.Dock = DockStyle.Fill;
         }
 
         public bool RunOperationOnAccept { get; set; }
@@ -524,9 +516,7 @@ namespace TELTATRO.AppKit
 
     public class Pasteboard
     {
-        private static readonly Pasteboard mShared = new Pasteboard();
-
-        public static Pasteboard Shared { get { return mShared; } }
+        public static Pasteboard Shared { get; } = new Pasteboard();
 
         public bool Contains(string format)
         {

@@ -90,8 +90,7 @@ namespace TELTATRO.CatapultMdiEditorKit
         public virtual void Init()
         {
             TELTATRO.AppKit.Application.Shared.PrimaryMdiEditor = this;
-            Pane start = PaneDock.InstallPane(new Pane { Name = "StartPage", Dock = DockStyle.Left });
-            LoadPaneView(start);
+            LoadPaneView(PaneDock.InstallPane(new Pane { Name = "StartPage", Dock = DockStyle.Left }));
         }
 
         protected override void OnShown(EventArgs e)
@@ -128,8 +127,7 @@ namespace TELTATRO.CatapultMdiEditorKit
 
         private void UpdateMenuItems(ToolStripMenuItem menu)
         {
-            var command = menu.Tag as Command;
-            if (command != null)
+            if (menu.Tag is Command command)
             {
                 var cc = new CommandContext(command, null, true) { LoadNewItems = true };
                 OnCommand(cc);
@@ -160,7 +158,7 @@ namespace TELTATRO.CatapultMdiEditorKit
             }
         }
 
-        // Assign Target Destinations works on the target in front.
+        // Assign Target Destinations and Publish Target work on the target in front.
         private object MenuArgument(Command command)
         {
             IUrl active = FindActiveContainedEditor()?.FileUrl;
@@ -198,7 +196,7 @@ namespace TELTATRO.CatapultMdiEditorKit
             {
                 cc.Enabled = cc.Argument is IUrl && Project != null;
                 if (!cc.InUpdate && cc.Enabled)
-                    PublishTarget(new CatapultTargetFile(Project, (IUrl)cc.Argument));
+                    PublishTarget(new CatapultTargetFile((IUrl)cc.Argument));
                 return true;
             }
 
@@ -362,8 +360,7 @@ namespace TELTATRO.CatapultMdiEditorKit
             result = DialogResult.OK;
             foreach (Editor editor in MdiChildren.OfType<Editor>().Where(e => e.FileUrl != null && e.FileUrl.HasExtensionIn(extensions)).ToList())
             {
-                var xmlEditor = editor as XmlEditor;
-                if (xmlEditor != null && xmlEditor.Modified > 0)
+                if (editor is XmlEditor xmlEditor && xmlEditor.Modified > 0)
                     xmlEditor.RunSaveCommand();
                 editor.Close();
             }
@@ -372,7 +369,7 @@ namespace TELTATRO.CatapultMdiEditorKit
 
         public DialogAllResult TryCheckOut(UrlList urls, CheckOutAction action)
         {
-            return SourceControlProvider == null ? DialogAllResult.OK : SourceControlProvider.CheckOut(urls, this);
+            return SourceControlProvider?.CheckOut(urls) ?? DialogAllResult.OK;
         }
 
         public void WaitForContentAnalyzerDatabase(bool b)
@@ -497,15 +494,14 @@ namespace TELTATRO.CatapultMdiEditorKit
                     Controls.Add(new PictureBox { Image = Image.FromFile(item.Image), SizeMode = PictureBoxSizeMode.Zoom, Size = new Size(64, 48) });
 
                 var link = new LinkLabel { Text = item.Title, AutoSize = true, Tag = item };
-                SlideshowItemData data = item;
                 link.LinkClicked += (s, e) =>
                 {
-                    if (data == model.Open)
+                    if (item == model.Open)
                         editor.OnCommand(new CommandContext(new FileOpenCommand(), null, false));
-                    else if (data == model.NewProject)
+                    else if (item == model.NewProject)
                         editor.OnCommand(new CommandContext(new TELTATRO.CatapultMdiEditorApi.FileNewProjectCommand(), null, false));
-                    else if (data.Url != null)
-                        System.Diagnostics.Process.Start(data.Url);
+                    else if (item.Url != null)
+                        System.Diagnostics.Process.Start(item.Url);
                 };
                 Controls.Add(link);
             }

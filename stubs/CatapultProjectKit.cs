@@ -182,7 +182,6 @@ namespace TELTATRO.CatapultProjectKit
             return res;
         }
 
-        // The stylesheet named by the project's MasterStylesheet property, else the first one in Content/.
         public IUrl GetMasterOrFirstStylesheetUrl(object medium)
         {
             return PropertyUrl("MasterStylesheet") ?? CollectContentFiles(ContentFolder, "css").FirstOrDefault();
@@ -223,7 +222,7 @@ namespace TELTATRO.CatapultProjectKit
     public interface ISourceControlProvider
     {
         UrlList ExcludeFolders { get; }
-        DialogAllResult CheckOut(UrlList urls, object owner);
+        DialogAllResult CheckOut(UrlList urls);
     }
 
     // Source control is an outside program, found through the "SourceControl" setting; a check-out runs it
@@ -237,7 +236,7 @@ namespace TELTATRO.CatapultProjectKit
 
         public UrlList ExcludeFolders { get; private set; }
 
-        public DialogAllResult CheckOut(UrlList urls, object owner)
+        public DialogAllResult CheckOut(UrlList urls)
         {
             var alert = new UserAlert();
             string program = Registry.Shared.GetString("SourceControl");
@@ -398,7 +397,7 @@ namespace TELTATRO.CatapultProjectKit
                 foreach (Url topic in topics)
                 {
                     string path = topic.ToRelative(project.BaseUrl).ToString();
-                    foreach (XmlNode old in root.SelectNodes("File").Cast<XmlNode>().Where(n => ((XmlElement)n).GetAttribute("Path") == path).ToList())
+                    foreach (XmlElement old in root.SelectNodes("File").Cast<XmlElement>().Where(n => n.GetAttribute("Path") == path).ToList())
                         root.RemoveChild(old);
                     if (topic.HasExtensionIn(FileExtensions.XhtmlFile) && topic.DoesFileExist())
                         AddTopic(root, topic, path);
@@ -471,7 +470,7 @@ namespace TELTATRO.CatapultProjectKit
         public const string Extension = "cattarget";
         public const string ExtensionList = Extension;
 
-        public CatapultTargetFile(CatapultProject project, IUrl url)
+        public CatapultTargetFile(IUrl url)
         {
             Url = url;
         }
@@ -496,10 +495,6 @@ namespace TELTATRO.CatapultProjectKit
     // <CatapultImport ImportFolder="..."><File href="full path" />...</CatapultImport>.
     public class CatapultImportFile
     {
-        public CatapultImportFile(CatapultProject project)
-        {
-        }
-
         public UrlList Files { get; } = new UrlList();
         public OperationManager OperationManager { get; set; }
         public string ImportFolder { get; set; }
@@ -522,7 +517,7 @@ namespace TELTATRO.CatapultProjectKit
         public const string Extension = "catframeimport";
         public const string ExtensionList = "fm;book";
 
-        public CatapultImportFrameFile(CatapultProject project) : base(project)
+        public CatapultImportFrameFile(CatapultProject project)
         {
         }
     }
@@ -532,7 +527,7 @@ namespace TELTATRO.CatapultProjectKit
         public const string Extension = "cathtmlimport";
         public const string ExtensionList = Extension;
 
-        public CatapultImportHtmlFile(CatapultProject project) : base(project)
+        public CatapultImportHtmlFile(CatapultProject project)
         {
         }
     }
@@ -542,7 +537,7 @@ namespace TELTATRO.CatapultProjectKit
         public const string Extension = "catwordimport";
         public const string ExtensionList = "catwordimport;docx;doc";
 
-        public CatapultImportWordFile(CatapultProject project) : base(project)
+        public CatapultImportWordFile(CatapultProject project)
         {
         }
     }
@@ -552,7 +547,7 @@ namespace TELTATRO.CatapultProjectKit
         public const string Extension = "catmarkdownimport";
         public const string ExtensionList = Extension;
 
-        public CatapultImportMarkdownFile(CatapultProject project) : base(project)
+        public CatapultImportMarkdownFile(CatapultProject project)
         {
         }
     }
@@ -562,7 +557,7 @@ namespace TELTATRO.CatapultProjectKit
         public const string Extension = "catconfluenceimport";
         public const string ExtensionList = Extension;
 
-        public CatapultImportConfluenceFile(CatapultProject project) : base(project)
+        public CatapultImportConfluenceFile(CatapultProject project)
         {
         }
     }
@@ -684,7 +679,7 @@ namespace TELTATRO.CatapultProjectKit
         public MicroContentSet(CatapultProject project, IUrl url)
         {
             Url = url;
-            mBaseUrl = project != null ? project.BaseUrl : CatapultProject.LocateProjectUrl(url.ToFolder())?.ToFolder() ?? url.ToFolder();
+            mBaseUrl = project?.BaseUrl ?? CatapultProject.LocateProjectUrl(url.ToFolder())?.ToFolder() ?? url.ToFolder();
             if (!url.DoesFileExist())
                 return;
 
@@ -727,7 +722,7 @@ namespace TELTATRO.CatapultProjectKit
                     item.AppendChild(doc.CreateElement("Title")).InnerText = model.Title;
                 item.AppendChild(doc.CreateElement("Response")).InnerXml = model.Response ?? "";
                 if (model.Properties != null)
-                    item.AppendChild(doc.ImportNode(LoadFragment(model.Properties), true));
+                    item.AppendChild(doc.ImportNode(MicroContentHelper.ToDocument(model.Properties).DocumentElement, true));
                 foreach (Url link in model.Links)
                     ((XmlElement)item.AppendChild(doc.CreateElement("Link"))).SetAttribute("href", link.ToRelative(mBaseUrl).ToString());
             }
@@ -780,13 +775,6 @@ namespace TELTATRO.CatapultProjectKit
         {
             return Model.FirstOrDefault(m => m.Phrases.Any(p => p.Text == phrase));
         }
-
-        private static XmlElement LoadFragment(string xml)
-        {
-            var doc = new XmlDocument();
-            doc.LoadXml(xml);
-            return doc.DocumentElement;
-        }
     }
 
     // Reads and writes a set's phrases and the responses, titles and properties of its items that link nowhere,
@@ -830,17 +818,15 @@ namespace TELTATRO.CatapultProjectKit
                 var set = new MicroContentSet(null, url);
                 foreach (MicroContentModel model in set.Model.Where(m => m.Links.Count == 0 && m.Phrases.Count > 0))
                 {
-                    XmlDocument doc;
-                    if (changedResponses != null && changedResponses.TryGetValue(model.Phrases[0].Text, out doc))
+                    if (changedResponses != null && changedResponses.TryGetValue(model.Phrases[0].Text, out XmlDocument doc))
                         model.Response = doc.DocumentElement?.OuterXml;
                     if (changedProperties != null && changedProperties.TryGetValue(model.Phrases[0].Text, out doc))
                         model.Properties = doc.DocumentElement?.OuterXml;
                 }
 
-                string text;
                 foreach (MicroContentPhraseBaseModel phrase in set.Model.SelectMany(m => m.Phrases))
                 {
-                    if (changedPhrases != null && changedPhrases.TryGetValue(phrase.Text, out text))
+                    if (changedPhrases != null && changedPhrases.TryGetValue(phrase.Text, out string text))
                         phrase.Text = text;
                 }
                 set.Save();
@@ -852,7 +838,7 @@ namespace TELTATRO.CatapultProjectKit
             }
         }
 
-        private static XmlDocument ToDocument(string xml)
+        internal static XmlDocument ToDocument(string xml)
         {
             var doc = new XmlDocument();
             doc.LoadXml(xml);

@@ -17,7 +17,6 @@ namespace TELTATRO.CatapultProjectTemplateKit
             Text = "Manage Templates";
             var list = new ListBox { Name = "Templates", Dock = DockStyle.Fill };
             FieldsPanel.Controls.Add(list);
-            FieldsPanel.Dock = DockStyle.Fill;
 
             CatapultProject project = ((CatapultMdiEditor)TELTATRO.AppKit.Application.Shared.PrimaryMdiEditor).Project;
             var folders = new UrlList { new Url(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "CatapultMdiEditor", "Templates") + "/") };

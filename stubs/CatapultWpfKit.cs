@@ -171,7 +171,7 @@ namespace TELTATRO.CatapultWpfKit
 
     public class MetaTagsDialogPage : MetaPropertiesDialogPage
     {
-        public MetaTagsDialogPage(CatapultProject project, Editor editor, XmlDocument xmlDocument, IUrl url) : base(project, new[] { url }, xmlDocument.DocumentElement)
+        public MetaTagsDialogPage(CatapultProject project, Editor editor, XmlDocument xmlDocument, IUrl url) : base(project, url, xmlDocument.DocumentElement)
         {
         }
     }

@@ -226,9 +226,7 @@ namespace TELTATRO.CoreKit
 
     public class FileSystem
     {
-        private static readonly FileSystem mShared = new FileSystem();
-
-        public static FileSystem Shared { get { return mShared; } }
+        public static FileSystem Shared { get; } = new FileSystem();
 
         public string LastExceptionString { get; private set; }
 
@@ -336,7 +334,7 @@ namespace TELTATRO.CoreKit
 
         public override int GetHashCode()
         {
-            return (Kind + "/" + Name).GetHashCode();
+            return ToString().GetHashCode();
         }
 
         public override string ToString()
@@ -351,7 +349,7 @@ namespace TELTATRO.CoreKit
 
         public object this[PropertyPath path]
         {
-            get { object value; return mValues.TryGetValue(path, out value) ? value : null; }
+            get { return mValues.TryGetValue(path, out object value) ? value : null; }
             set { mValues[path] = value; }
         }
 
@@ -397,9 +395,7 @@ namespace TELTATRO.CoreKit
     // Settings, in place of the Windows registry: lines of "key=value" in a file under the user's folder.
     public class Registry
     {
-        private static readonly Registry mShared = new Registry();
-
-        public static Registry Shared { get { return mShared; } }
+        public static Registry Shared { get; } = new Registry();
 
         public static string SettingsPath
         {
@@ -412,7 +408,7 @@ namespace TELTATRO.CoreKit
                 return null;
 
             string line = File.ReadAllLines(SettingsPath).FirstOrDefault(l => l.StartsWith(key + "="));
-            return line == null ? null : line.Substring(key.Length + 1);
+            return line?.Substring(key.Length + 1);
         }
 
         public bool GetBool(string key, bool defaultValue)

@@ -112,7 +112,6 @@ namespace TELTATRO.HtmlConversionKit
         {
             Text = "Convert To XML - " + original.Name;
             Size = new Size(900, 600);
-            FieldsPanel.Dock = DockStyle.Fill;
             FieldsPanel.Controls.Add(Preview("Original", original));
             FieldsPanel.Controls.Add(Preview("Converted", converted));
             FieldsPanel.Controls.Add(mBackup);
